@@ -1,0 +1,12 @@
+public enum AchievementType
+{
+    General,
+    UnlockBullet
+
+}
+
+public enum GameType
+{
+    Traditional,
+    Race
+}

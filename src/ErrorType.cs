@@ -1,0 +1,7 @@
+public enum ErrorType
+{
+    None,
+    NoConnection,
+    InvalidConversion,
+    DateTimeOutOfSync
+}

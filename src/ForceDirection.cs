@@ -1,0 +1,4 @@
+public enum ForceDirection
+{
+    up,right,forward
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+interface IMWayPoint
+{
+    Transform NextTarget { get; }
+
+    float StoppinDistance { get; }
+}

@@ -1,0 +1,66 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using GoogleMobileAds.Api;
+
+/// <summary>
+/// Loads and shows interstitial ads between plays. The last instance to wake becomes Instance.
+/// </summary>
+public class InterstitialAdController : MonoBehaviour {
+	InterstitialAd interstitialAd;
+
+	public static InterstitialAdController Instance { get; set; }
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	// Use this for initialization
+	void Start () {
+		requestAd ();
+	}
+
+	void requestAd()
+	{
+		AdSettings.Preferences preferences = GameSettings.preferences;
+		// A showAds value of 1 turns ads off, so nothing is loaded.
+		if (preferences.showAds == 1)
+		{
+			return;
+		}
+		string interstitialId = AdResources.InterstitialAd.Andriod;
+		AdRequest request = new AdRequest.Builder().Build();
+		interstitialAd = new InterstitialAd(interstitialId);
+		interstitialAd.LoadAd(request);
+	}
+
+	public IEnumerator showAd()
+	{
+		AdSettings.Preferences preferences = GameSettings.preferences;
+		if (preferences.showAds == 1)
+		{
+			yield return 0;
+		}
+		else
+		{
+			if(interstitialAd == null)
+			{
+				requestAd ();
+			}
+
+			// Polls every half second until the ad has loaded. If ads are off, requestAd leaves
+			// interstitialAd null.
+			while (!interstitialAd.IsLoaded())
+			{
+				yield return new WaitForSeconds(.5f);
+			}
+
+			interstitialAd.Show();
+
+			// Starts loading the next interstitial at once, so the following show does not wait as
+			// long.
+			requestAd();
+		}
+	}
+}

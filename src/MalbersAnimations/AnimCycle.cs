@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace MalbersAnimations
+{
+    public enum AnimCycle
+    {
+        None,
+        Loop,
+        Repeat,
+        PingPong
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace MalbersAnimations
+{
+    interface IWayPoint
+    {
+        Transform NextTarget { get; }
+
+        float StoppingDistance { get; }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace MalbersAnimations
+{
+    public enum InputButton { Press, Down, Up }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace MalbersAnimations
+{
+    public enum StateTransition { First, Last }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace MalbersAnimations
+{
+    public enum TypeMessage
+    {
+        Bool, Int, Float, String, Void
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace MalbersAnimations
+{
+    public enum WeaponHolder { None, Left, Right, Back }
+}

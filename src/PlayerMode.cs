@@ -1,0 +1,8 @@
+using System;
+
+public enum PlayerMode
+{
+    Single,
+    LocalMultiplayer,
+    ServerMultiplayer
+}

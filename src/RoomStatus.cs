@@ -1,0 +1,9 @@
+public enum RoomStatus
+{
+    None,
+    New,
+    Waiting,
+    InProgress,
+    Closed,
+    HoleCompleted
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum RotateAxis
+{
+
+    x,y,z
+
+}

@@ -1,0 +1,7 @@
+public enum TouchEventType
+{
+    Began,
+    Moved,
+    Ended,
+    Unknown
+}

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using SharedClassLibrary;
 
 /// <summary>
 /// Makes this object stick to objects whose tag is listed by reparenting it to them, and tells the

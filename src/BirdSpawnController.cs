@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CnControls;
 
 /// <summary>
 /// Flies toward a destination at a random height above it, steering around objects tagged Tree, and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CnControls;
 
 /// <summary>
 /// Loads the catapult: spawns a kinematic stone at this position, parented like this transform, for

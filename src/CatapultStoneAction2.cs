@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using CnControls;
 
 /// <summary>
 /// Launches the stone loaded by CatapultStoneAction1 with a random power between powerMin and

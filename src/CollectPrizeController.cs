@@ -6,8 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
-using Stores;
-using UnityEngine.Purchasing.Security;
 
 /// <summary>
 /// Prize screen that hides the game controls, waits for a server time check after a tap, then

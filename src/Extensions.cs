@@ -276,7 +276,7 @@ public static class Extensions
             Debug.Log(string.Format(format, args));
     }
 
-    public static bool IsNullOrEmpty(object value)
+    public static bool IsNullOrEmpty(this object value)
     {
         return value == null || value.ToString() == "null";
     }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using SharedClassLibrary;
 
 public class FakeAdSceneController : MonoBehaviour {
 	private float elapsedTime = 0f;

@@ -1,5 +1,3 @@
-using Fabric;
-using QUARENEXFramework;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using  QUARENEXFramework ;
 using MalbersAnimations;
 using System.Collections.Generic;
 using System.Linq;

@@ -23,7 +23,7 @@ public class InterstitialAdController : MonoBehaviour {
 
 	void requestAd()
 	{
-		AdSettings.Preferences preferences = GameSettings.preferences;
+		UserPreferences preferences = GameSettings.preferences;
 		// A showAds value of 1 turns ads off, so nothing is loaded.
 		if (preferences.showAds == 1)
 		{
@@ -37,7 +37,7 @@ public class InterstitialAdController : MonoBehaviour {
 
 	public IEnumerator showAd()
 	{
-		AdSettings.Preferences preferences = GameSettings.preferences;
+		UserPreferences preferences = GameSettings.preferences;
 		if (preferences.showAds == 1)
 		{
 			yield return 0;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DoozyUI;
 using UnityEngine.SceneManagement;
 
 using UnityEngine;

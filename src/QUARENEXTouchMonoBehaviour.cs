@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// Base for touch-driven behaviours: gathers touches, or mouse/arrow-key motion posing as one

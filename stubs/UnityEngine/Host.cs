@@ -44,6 +44,13 @@ namespace UnityEngine
             Loop.builders[name] = build;
         }
 
+        // Makes an object an asset, as a prefab is: no scene load destroys it (only Reset does). Keep
+        // it inactive, or under an inactive root, so that it gets no messages, like a prefab.
+        public static void MakeAsset(GameObject go)
+        {
+            Loop.SetScene(go, Loop.AssetScene);
+        }
+
         // Loads a scene at once (Single), e.g. the game's first scene.
         public static void LoadFirstScene(string name)
         {

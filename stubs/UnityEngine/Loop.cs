@@ -17,6 +17,8 @@ namespace UnityEngine
         internal static readonly List<string> loadedScenes = new List<string>();
         internal static readonly List<Action> pendingLoads = new List<Action>();
         internal static string activeScene, buildScene;
+        // Prefabs and other assets belong to no scene, so no scene load or unload destroys them.
+        internal const string AssetScene = "<asset>";
         internal static double time, fixedAccumulator;
         internal static int frame, suspend;
         private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -297,7 +299,7 @@ namespace UnityEngine
         {
             if (mode == LoadSceneMode.Single)
             {
-                objects.FindAll(go => go.transform.parentValue == null).ForEach(DestroyNow);
+                objects.FindAll(go => go.transform.parentValue == null && go.scene != AssetScene).ForEach(DestroyNow);
                 loadedScenes.Clear();
                 activeScene = name;
             }

@@ -29,12 +29,13 @@ public static class CourseScene
         ground.tag = "terrain";
         ground.AddComponent<MeshCollider>();
 
-        // Unity's prefabs outlive the scene that handed them over; the stand-in's don't, so holes
-        // whose prefabs are gone are made again here, one per entry.
-        var holes = GameSettings.currentHolePrefabs;
-        if (holes.Count == 0 || holes.Any(x => x == null))
+        // With no holes handed over (a test going straight to the course), the hole prefabs are
+        // made here as assets, as a tour scene's would be.
+        if (GameSettings.currentHolePrefabs.Count == 0)
         {
-            GameSettings.currentHolePrefabs = Enumerable.Range(1, Math.Max(1, holes.Count)).Select(n => Hole(prefabs, n)).ToList();
+            var holePrefabs = Root("HolePrefabs");
+            Host.MakeAsset(holePrefabs);
+            GameSettings.currentHolePrefabs = Enumerable.Range(1, 3).Select(n => Hole(holePrefabs, n)).ToList();
         }
 
         var canvas = Root("Canvas");

@@ -130,9 +130,13 @@ namespace UnityEngine
             }
         }
 
+        // Network callbacks log from other threads.
         internal static void Write(string line)
         {
-            Log.Add(line);
+            lock (Log)
+            {
+                Log.Add(line);
+            }
             if (Echo)
             {
                 Console.WriteLine(line);

@@ -32,9 +32,25 @@ public static class GameSettings
     public static PlayerMode playerMode = PlayerMode.Single;
 
     /// <summary>
-    /// The skin chosen from a prize; a cannon put in place takes these materials when they are set.
+    /// The skin chosen from a prize: its index is the saved preferences.skinIndex under another
+    /// name, so the choice survives a restart; a cannon put in place takes these materials when
+    /// they are set.
     /// </summary>
-    public static int SkinIndex;
+    public static int SkinIndex
+    {
+        get
+        {
+            return preferences.skinIndex;
+        }
+        set
+        {
+            if (SkinIndex != value)
+            {
+                preferences.skinIndex = value;
+                preferences.Save();
+            }
+        }
+    }
     public static Material CannonBarrelMaterial;
     public static Material CannonWheelMaterial;
 
@@ -126,14 +142,15 @@ public static class GameSettings
     }
 
     /// <summary>
-    /// The prize's time has come and the last time check succeeded; a failed check keeps the prize
-    /// waiting, so CollectPrizeController shows the error.
+    /// The prize's time has come (or the prize was won on the wheel, which leaves the timer alone)
+    /// and the last time check succeeded; a failed check keeps the prize waiting, so
+    /// CollectPrizeController shows the error.
     /// </summary>
     public static bool checkNextPrizeReady
     {
         get
         {
-            return timeCheckStatus.Status && CurrentDateTime >= preferences.nextPrizeOn;
+            return timeCheckStatus.Status && (winPrize || CurrentDateTime >= preferences.nextPrizeOn);
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -17,7 +18,7 @@ public abstract class GameTest : IDisposable
     {
         Directory.CreateDirectory(PrefsFolder);
         Host.Reset(PrefsFolder);
-        typeof(GameSettings).TypeInitializer.Invoke(null, null);
+        ResetStatics();
     }
 
     /// <summary>
@@ -26,7 +27,23 @@ public abstract class GameTest : IDisposable
     protected void Restart()
     {
         Host.Reset(PrefsFolder);
-        typeof(GameSettings).TypeInitializer.Invoke(null, null);
+        ResetStatics();
+    }
+
+    /// <summary>
+    /// The game's static state starts again, as at a new start of the program. Invoking a type
+    /// initializer through reflection only makes sure it ran once; a direct call runs it again.
+    /// </summary>
+    private static void ResetStatics()
+    {
+        foreach (var type in new[] { typeof(GameSettings), typeof(MCGIAPUtility) })
+        {
+            var method = new DynamicMethod("ResetStatics", null, Type.EmptyTypes, type.Module, true);
+            var il = method.GetILGenerator();
+            il.Emit(OpCodes.Call, type.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            ((Action)method.CreateDelegate(typeof(Action)))();
+        }
     }
 
     public void Dispose()

@@ -27,6 +27,12 @@ public class SelectCourseTour : MonoBehaviour
     // Called when DPG menu button is pressed.
     public void setupCourseSelect(int tourIndex)
     {
+        // GetSelectedCourse reads this tour's panel, so it is the one shown.
+        this.tourIndex = tourIndex;
+        for (int i = 0; i < tourPanels.Count; i++)
+        {
+            tourPanels[i].SetActive(i == tourIndex);
+        }
     }
 
     public CourseItem GetSelectedCourse(int index)

@@ -176,6 +176,7 @@ public class SelectTour : QUARENEXTouchMonoBehaviour<SelectTour>
     public void setupCouseSelectPanel(GameObject coursePanel)
     {
         SelectCourseTour selectCourseTour = coursePanel.GetComponent<SelectCourseTour>();
-        selectCourseTour.setupCourseSelect(tourIndex);
+        // The chosen tour, also when coming back from a course before this carousel has started.
+        selectCourseTour.setupCourseSelect(GameSettings.tourIndex);
     }
 }

@@ -23,7 +23,9 @@ public class TourController : MonoBehaviour
         StartGameController.Instance.loadingPanel.SetActive(false);
         resetPanels();
         ToggleActivePanel(coursePanel, true);
-        var tourPanel = StartGameController.Instance.tourPanel.GetComponentInChildren<SelectTour>();
+        // The menu hid its tour panel when it asked for this scene, so the carousel is looked up
+        // among hidden objects too.
+        var tourPanel = StartGameController.Instance.tourPanel.GetComponentsInChildren<SelectTour>(true).FirstOrDefault();
         if (tourPanel != null)
         {
             tourPanel.setupCouseSelectPanel(coursePanel);
@@ -96,14 +98,15 @@ public class TourController : MonoBehaviour
         {
             courseId = 0;
         }
+        // The course is read while its list is still shown: hidden objects are not found.
+        SelectCourseTour courseTour = coursePanel.GetComponentInChildren<SelectCourseTour>();
+        var courseItem = courseTour != null ? courseTour.GetSelectedCourse(courseId) : null;
         resetPanels();
         selectedCoursePanel.SetActive(true);
-        SelectCourseTour courseTour = coursePanel.GetComponentInChildren<SelectCourseTour>();
         SelectedCourseItem selectedCourse = selectedCoursePanel.GetComponentInChildren<SelectedCourseItem>();
 
         if (courseTour != null)
         {
-            var courseItem = courseTour.GetSelectedCourse(courseId);
             // selectedCourse is used without a null check, so the selected panel must contain a
             // SelectedCourseItem.
             selectedCourse.setCourseItem(courseItem);

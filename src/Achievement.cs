@@ -23,6 +23,9 @@ public class Achievement : MonoBehaviour
         PauseForSeconds = 2;
     }
 
+    // A general achievement as a scene holds it: Unity makes components without arguments.
+    public Achievement() : this(AchievementType.General) { }
+
     /// <summary>
     /// Each instance starts with a random 32-hex-digit id; saved awards are matched by id, so
     /// copies set it explicitly.

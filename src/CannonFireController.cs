@@ -80,6 +80,9 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
         var player = getCannonPlayerState();
         Mulligan = new MulliganTransform() { Parent = transform.parent, Position = transform.parent != null ? transform.localPosition : transform.position, Strokes = 1 };
         MulliganComplete = false;
+        // Where it shoots from, which a mulligan or a rolling cart may have changed since the
+        // last rest: a lost bullet leaves it here.
+        restPosition = transform.position;
         player.MoveToParent = null;
         player.Stroke++;
         if (game.textController != null)
@@ -105,10 +108,11 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
         lastShotPosition = flight.getBodyTransform().position;
         inFlight = true;
 
+        // The music, faded out while the shot was set up, swells with it.
         var music = GameMusicController.Instance;
         if (music != null)
         {
-            music.FadeOut();
+            music.FadeIn();
         }
 
         // The shot camera takes over from the player's camera and follows the bullet.
@@ -164,12 +168,6 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
         if (collisionController != null)
         {
             collisionController.ResetCollision();
-        }
-
-        var music = GameMusicController.Instance;
-        if (music != null)
-        {
-            music.FadeIn();
         }
 
         var game = GameController.Instance;
@@ -236,7 +234,7 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
     }
 
     /// <summary>
-    /// Where the cannon was last put: its tee, then each bullet's resting place.
+    /// Where the cannon was last put: its tee, where it fired from, then the bullet's resting place.
     /// </summary>
     public Vector3 GetBulletTransform()
     {

@@ -53,7 +53,8 @@ public class RewardAdEarnBullet : QUARENEXBaseMonoBehaviour<RewardAdEarnBullet>
 		// callback.
 		if (selectAwardedBullet.HasValue)
 		{
-			GameController.Instance.CurrentBullet = selectAwardedBullet.Value;
+			// CurrentBullet is the 1-based place in bulletPrefabs of the bullet with the awarded id.
+			GameController.Instance.CurrentBullet = GameController.Instance.bulletPrefabs.FindIndex(x => x.ID == selectAwardedBullet.Value) + 1;
 			selectAwardedBullet = null;
 
 			GameSettings.isDialogOpen = false;

@@ -42,7 +42,7 @@ public class SoundEffectLOD : MonoBehaviour
 
         Transform cameraWorldTransform = null;
         Transform transform = null;
-        cameraWorldTransform = Camera.main.transform;
+        cameraWorldTransform = Camera.main != null ? Camera.main.transform : null;
         transform = transformOverride != null && transformOverride.ToString() != "null" ? transformOverride : this.transform; 
         
         if (cameraWorldTransform != null) {

@@ -20,6 +20,7 @@ public class SoundEffectsController : MonoBehaviour
         if (AdController.IsAdRunning())
         {
             this.GetComponents<AudioSource>().ToList().ForEach(a => a.mute = true);
+            this.currentmute = true;
             return;
         }
 

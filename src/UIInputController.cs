@@ -48,6 +48,12 @@ public class UIInputController : QUARENEXBaseMonoBehaviour<UIInputController>
             power.Run(bullet.PowerMeterSpeedMultiplier);
             GameSettings.ShotPower = null;
             GameSettings.MeterShotPower = power.PowerRating;
+            // The music fades out, with the shot's own loop, until the shot fades it back in.
+            var music = GameMusicController.Instance;
+            if (music != null)
+            {
+                music.FadeOut();
+            }
         }
     }
 

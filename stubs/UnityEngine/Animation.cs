@@ -43,6 +43,12 @@ namespace UnityEngine
             return state;
         }
 
+        // Host call: gives the component a clip, as a scene file's clip list would.
+        public void AddClipState(string name)
+        {
+            states.Add(new AnimationState(name));
+        }
+
         public IEnumerator GetEnumerator()
         {
             return states.GetEnumerator();

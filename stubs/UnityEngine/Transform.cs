@@ -13,7 +13,8 @@ namespace UnityEngine
         private Vector3 localScaleValue = Vector3.one;
 
         public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; } }
-        public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; } }
+        // Kept normalized, as Unity does, so that turns added frame after frame do not drift.
+        public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = Quaternion.Normalized(value); } }
         public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
         public int childCount { get { return children.Count; } }
 
@@ -26,7 +27,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return parentValue == null ? localRotationValue : parentValue.rotation * localRotationValue; }
-            set { localRotationValue = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
+            set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
         }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -148,7 +149,7 @@ namespace UnityEngine
         // Euler angles in degrees, in the object's own space.
         public void Rotate(Vector3 eulers)
         {
-            localRotationValue = localRotationValue * Quaternion.Euler(eulers);
+            localRotation = localRotationValue * Quaternion.Euler(eulers);
         }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,13 +30,10 @@ public static class CourseScene
         ground.tag = "terrain";
         ground.AddComponent<MeshCollider>();
 
-        // With no holes handed over (a test going straight to the course), the hole prefabs are
-        // made here as assets, as a tour scene's would be.
+        // With no holes handed over (a test going straight to the course), they are made here.
         if (GameSettings.currentHolePrefabs.Count == 0)
         {
-            var holePrefabs = Root("HolePrefabs");
-            Host.MakeAsset(holePrefabs);
-            GameSettings.currentHolePrefabs = Enumerable.Range(1, 3).Select(n => Hole(holePrefabs, n)).ToList();
+            GameSettings.currentHolePrefabs = Holes(3);
         }
 
         var canvas = Root("Canvas");
@@ -101,6 +99,64 @@ public static class CourseScene
 
         new[] { ground, canvas, music, aimMarker, holder }.ToList().ForEach(x => x.SetActive(true));
         return game;
+    }
+
+    /// <summary>
+    /// Fresh GameSettings: its static initializer run again. (GameTest's
+    /// TypeInitializer.Invoke only makes sure it ran once on .NET 10, keeping the old values.)
+    /// </summary>
+    public static void FreshSettings()
+    {
+        var method = new DynamicMethod("rerun", null, Type.EmptyTypes, typeof(GameSettings).Module, true);
+        var il = method.GetILGenerator();
+        il.Emit(OpCodes.Call, typeof(GameSettings).TypeInitializer);
+        il.Emit(OpCodes.Ret);
+        ((Action)method.CreateDelegate(typeof(Action)))();
+    }
+
+    /// <summary>
+    /// Hole prefabs "Hole1".."HoleN" (par 4 each), made as assets as a tour scene's would be.
+    /// </summary>
+    public static List<HoleInfo> Holes(int count)
+    {
+        var holePrefabs = Root("HolePrefabs");
+        Host.MakeAsset(holePrefabs);
+        return Enumerable.Range(1, count).Select(n => Hole(holePrefabs, n)).ToList();
+    }
+
+    /// <summary>
+    /// The player's three presses of the power button, the meters running powerFrames and
+    /// accuracyFrames frames (60 a sweep); returns the current player's bullet.
+    /// </summary>
+    public static GameObject Shoot(int powerFrames = 30, int accuracyFrames = 30)
+    {
+        var ui = UIInputController.Instance;
+        ui.OnPowerButtonClick();
+        Host.RunFrames(powerFrames);
+        ui.OnPowerButtonClick();
+        Host.RunFrames(accuracyFrames);
+        ui.OnPowerButtonClick();
+        return GameController.Instance.GetCannonPlayerState().GetCannonFireController().GetBullet();
+    }
+
+    /// <summary>
+    /// A shot that lands at point and lies there until it is over (2 s at rest).
+    /// </summary>
+    public static void PlayShot(Vector3 point)
+    {
+        var bullet = Shoot();
+        Host.RunFrames(10);
+        Land(bullet, point);
+        Host.RunSeconds(2.1f);
+    }
+
+    /// <summary>
+    /// The player's cannon touches the placed hole's cup ("Hole" collider).
+    /// </summary>
+    public static void HoleOut(GameObject player)
+    {
+        var cup = GameObject.FindGameObjectsWithTag("Hole")[0];
+        Host.Collide(player, cup, cup.transform.position, Vector3.up, Vector3.zero);
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
@@ -38,6 +39,10 @@ public abstract class GameTest : IDisposable
     {
         foreach (var type in new[] { typeof(GameSettings), typeof(MCGIAPUtility) })
         {
+            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+            {
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            }
             var method = new DynamicMethod("ResetStatics", null, Type.EmptyTypes, type.Module, true);
             var il = method.GetILGenerator();
             il.Emit(OpCodes.Call, type.TypeInitializer);

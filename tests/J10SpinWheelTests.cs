@@ -84,7 +84,6 @@ public class J10SpinWheelTests : GameTest
     // The menu, then its free spin button adds the wheel.
     private StartGameController OpenWheel()
     {
-        Host.Echo = true; // DBG
         StartGameScene.Register();
         Host.RegisterScene("SpinForPrize", BuildWheel);
         Host.RegisterScene("CollectPrize", () => loaded.Add("CollectPrize"));

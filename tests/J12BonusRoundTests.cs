@@ -12,7 +12,6 @@ public class J12BonusRoundTests : GameTest
 
     public J12BonusRoundTests()
     {
-        Host.Echo = true; // DBG
         StartGameScene.Register();
         Host.RegisterScene("BonusRound", BuildRound);
         Host.LoadFirstScene("BonusRound");

@@ -191,13 +191,20 @@ namespace UnityEngine
             return go;
         }
 
-        // Copies the fields declared below the engine's own base classes (and Transform's own).
+        // Copies the fields declared below the engine's own base classes (and Transform's own). Of a
+        // game script only the serialized fields are copied, as Unity does: the public ones not
+        // marked [NonSerialized]; its private fields keep the clone's own initial values.
         private static void CopyFields(object from, object to, Type type, Dictionary<Object, Object> map, int depth = 0)
         {
             for (; type != null && type != typeof(Object) && type != typeof(Component) && type != typeof(Transform) && type != typeof(Behaviour) && type != typeof(MonoBehaviour); type = type.BaseType)
             {
+                bool script = type.Assembly != typeof(Object).Assembly;
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    if (script && (!f.IsPublic || f.IsNotSerialized))
+                    {
+                        continue;
+                    }
                     if (TryCopy(f.GetValue(from), map, depth, out object value))
                     {
                         f.SetValue(to, value);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -99,19 +98,6 @@ public static class CourseScene
 
         new[] { ground, canvas, music, aimMarker, holder }.ToList().ForEach(x => x.SetActive(true));
         return game;
-    }
-
-    /// <summary>
-    /// Fresh GameSettings: its static initializer run again. (GameTest's
-    /// TypeInitializer.Invoke only makes sure it ran once on .NET 10, keeping the old values.)
-    /// </summary>
-    public static void FreshSettings()
-    {
-        var method = new DynamicMethod("rerun", null, Type.EmptyTypes, typeof(GameSettings).Module, true);
-        var il = method.GetILGenerator();
-        il.Emit(OpCodes.Call, typeof(GameSettings).TypeInitializer);
-        il.Emit(OpCodes.Ret);
-        ((Action)method.CreateDelegate(typeof(Action)))();
     }
 
     /// <summary>

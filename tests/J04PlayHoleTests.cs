@@ -4,11 +4,6 @@ using Xunit;
 
 public class J04PlayHoleTests : GameTest
 {
-    public J04PlayHoleTests()
-    {
-        CourseScene.FreshSettings();
-    }
-
     // The Course scene with its hole in place and the hole intro tapped away.
     private static GameController StartHole()
     {

@@ -8,11 +8,6 @@ public class J05FinishCourseTests : GameTest
 {
     private readonly List<string> loaded = new List<string>();
 
-    public J05FinishCourseTests()
-    {
-        CourseScene.FreshSettings();
-    }
-
     // As TourController.playCourse hands a course over: its holes, campaign mode, the tour and
     // course, then StartCourse and the Course scene.
     private void PlayCourse(bool resume, bool campaign = true, int practiceHole = 0)
@@ -54,12 +49,6 @@ public class J05FinishCourseTests : GameTest
         return seconds;
     }
 
-    private void Restarted()
-    {
-        Restart();
-        CourseScene.FreshSettings();
-    }
-
     [Fact]
     public void CoursePlayedToItsEndIsSavedAndTheMenuReopensTheTour()
     {
@@ -71,7 +60,7 @@ public class J05FinishCourseTests : GameTest
         Assert.NotNull(StartGameController.Instance);
         Assert.Contains("Tour02", loaded);
 
-        Restarted();
+        Restart();
         var attempt = Assert.Single(GameSettings.GetTourCourseScore(1, 2));
         Assert.True(attempt.isComplete);
         Assert.Equal(3, attempt.Score);
@@ -104,7 +93,7 @@ public class J05FinishCourseTests : GameTest
         PlayHole(5);
         Assert.Single(GameSettings.GetTourCourseScore(1, 2).Single().holes);
 
-        Restarted();
+        Restart();
         PlayCourse(true);
         Assert.Equal(2, GameSettings.currentHoleNumber);
         Assert.Equal("Hole2(Clone)", GameController.Instance.GetHole().name);
@@ -117,7 +106,7 @@ public class J05FinishCourseTests : GameTest
         Assert.Equal(TourCourseValue.Achievement.Gold, attempt.Rating);
 
         // Played again from the start: a new attempt.
-        Restarted();
+        Restart();
         PlayCourse(false);
         Assert.Equal(1, GameSettings.currentHoleNumber);
         PlayHole(4);
@@ -136,7 +125,7 @@ public class J05FinishCourseTests : GameTest
 
         Assert.NotNull(StartGameController.Instance);
         Assert.Empty(GameSettings.preferences.Scoring.Items);
-        Restarted();
+        Restart();
         Assert.Empty(GameSettings.preferences.Scoring.Items);
     }
 
@@ -157,7 +146,7 @@ public class J05FinishCourseTests : GameTest
             new tourCourseScores() { tourIndex = 1, courseIndex = 2, coursePar = 36, score = 4, averageTime = 20f },
         };
         Host.RunFrames(2);
-        Restarted();
+        Restart();
 
         // Par 36, -3: 33 strokes, 3 a hole, 27 stored.
         var best = Assert.Single(GameSettings.GetTourCourseScore(0, 0));

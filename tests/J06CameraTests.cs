@@ -5,7 +5,6 @@ public class J06CameraTests : GameTest
 {
     public J06CameraTests()
     {
-        CourseScene.FreshSettings();
         CourseScene.Register();
         Host.LoadFirstScene("Course");
         Host.RunFrames(2);

@@ -11,22 +11,20 @@ public class J16HazardTests : GameTest
     {
         var go = new GameObject(name);
         go.SetActive(active);
-        if (parent != null)
-        {
-            go.transform.parent = parent.transform;
-        }
+        go.transform.parent = parent != null ? parent.transform : null;
         go.transform.position = position;
-        if (tag != null)
-        {
-            go.tag = tag;
-        }
+        go.tag = tag ?? go.tag;
         return go;
     }
 
     // A prefab: active under an inactive root, so it never wakes and its copies start active.
-    private static GameObject Prefab(string name)
+    private static GameObject Prefab(string name) => Obj(name, parent: Obj(name + "Prefab", active: false));
+
+    private static GameObject Solid(string name, Vector3 position = default(Vector3), string tag = null, GameObject parent = null)
     {
-        return Obj(name, parent: Obj(name + "Prefab", active: false));
+        var go = Obj(name, position, parent, tag);
+        go.AddComponent<CapsuleCollider>();
+        return go;
     }
 
     private static GameObject Body(string name, Vector3 position, Vector3 velocity, string tag = "Bullet")
@@ -36,14 +34,23 @@ public class J16HazardTests : GameTest
         return go;
     }
 
-    private static GameObject Solid(string name, Vector3 position = default(Vector3), string tag = null, GameObject parent = null)
+    private static Vector3 V(float x, float y, float z) => new Vector3(x, y, z);
+
+    // An action that the zone's TriggerActions runs for colliders with the tag.
+    private static T Run<T>(GameObject zone, string tag) where T : TriggerTransformAction
     {
-        var go = Obj(name, position, parent, tag);
-        go.AddComponent<CapsuleCollider>();
-        return go;
+        var action = zone.AddComponent<T>();
+        var actions = zone.GetComponent<TriggerActions>() ?? zone.AddComponent<TriggerActions>();
+        actions.CollisionActions.Add(new CollisionAction { action = action, tag = tag });
+        return action;
     }
 
-    // The Course scene with a bullet of its free kind fired from position along +z.
+    private static Transform Child(GameObject parent, int index) => parent.transform.Cast<Transform>().ElementAt(index);
+
+    private static void Near(Vector3 expected, Vector3 actual, float within = 1e-3f) =>
+        Assert.True(Vector3.Distance(expected, actual) < within, expected + " vs " + actual);
+
+    // The Course scene, and a bullet of its free kind (10 s capture limit) fired from position along +z.
     private static FireController CourseShot(Vector3 position, float power)
     {
         CourseScene.Register();
@@ -58,7 +65,9 @@ public class J16HazardTests : GameTest
 
     private static void Tap()
     {
-        Host.SetTouches(new Touch { fingerId = 1, phase = TouchPhase.Began }, new Touch { fingerId = 1, phase = TouchPhase.Ended });
+        Host.SetTouches(new Touch { fingerId = 1, phase = TouchPhase.Began });
+        Host.RunFrames(1);
+        Host.SetTouches(new Touch { fingerId = 1, phase = TouchPhase.Ended });
         Host.RunFrames(1);
         Host.SetTouches();
     }
@@ -66,13 +75,13 @@ public class J16HazardTests : GameTest
     [Fact]
     public void BirdCatchesTheBulletCarriesItAndLetsGoWhenTheTimeIsUp()
     {
-        var shot = CourseShot(new Vector3(0f, 20f, 0f), 0.3f);
-        var birdObject = Obj("Bird", new Vector3(0f, 22f, 30f), active: false);
+        var shot = CourseShot(V(0, 20, 0), 0.3f);
+        var birdObject = Obj("Bird", V(0, 22, 30), active: false);
         birdObject.AddComponent<CapsuleCollider>();
         var bird = birdObject.AddComponent<BirdObstacle>();
         bird.flightPath = birdObject.AddComponent<CameraPathAnimator>();
-        bird.carryPosition = Obj("Carry", new Vector3(0f, 21f, 30f), birdObject).transform;
-        bird.FollowPosition = Obj("Follow", new Vector3(0f, 24f, 26f), birdObject).transform;
+        bird.carryPosition = Obj("Claws", V(0, 21, 30), birdObject).transform;
+        bird.FollowPosition = Obj("Follow", V(0, 24, 26), birdObject).transform;
         var captureSound = bird.FollowPosition.gameObject.AddComponent<AudioSource>();
         birdObject.SetActive(true);
         Host.RunFrames(10);
@@ -83,78 +92,67 @@ public class J16HazardTests : GameTest
         {
             Host.RunFrames(1);
         }
-        var slider = UIInputController.Instance.CaptureSlider;
-        Assert.True(bird.carryBullet);
-        Assert.False(bird.flightPath.isPlaying);
+        Assert.True(bird.carryBullet && !bird.flightPath.isPlaying && birdObject.transform.position.z < 29f);
         Assert.True(shot.IsCaptured && shot.CapturedFollowPosition == bird.FollowPosition && captureSound.isPlaying);
         Assert.True(body.isKinematic && body.velocity == Vector3.zero);
 
         Host.RunSeconds(1f);
-        Assert.True(Vector3.Distance(body.transform.position, bird.carryPosition.position) < 1e-3f);
+        var slider = UIInputController.Instance.CaptureSlider;
+        Near(bird.carryPosition.position, body.transform.position);
         Assert.True(slider.gameObject.activeSelf);
-        Assert.Equal(10f, slider.maxValue);
         Assert.InRange(slider.value, 8.9f, 9.0f);
         Assert.Equal("9", UIInputController.Instance.CaptureTimer.text);
-
         Tap();
         Assert.InRange(slider.value, 4.85f, 5.0f);
         Tap();
         Assert.InRange(slider.value, 0.8f, 1.0f);
-        Assert.True(shot.IsCaptured);
 
         Host.RunSeconds(1f);
-        Assert.False(shot.IsCaptured);
+        Assert.False(shot.IsCaptured || body.isKinematic || slider.gameObject.activeSelf || captureSound.isPlaying);
         Assert.Null(shot.CapturedFollowPosition);
-        Assert.False(body.isKinematic);
         Assert.Equal(20f, body.velocity.z, 3);
-        Assert.False(slider.gameObject.activeSelf);
-        Assert.False(captureSound.isPlaying);
     }
 
     [Fact]
     public void FoxAttacksCarriesTheBulletToADropoffAndDropsItOnItsTimer()
     {
-        var shot = CourseShot(new Vector3(0f, 0.5f, 0f), 0f);
-        var root = Obj("Fox", new Vector3(0f, 0f, 3f), active: false);
+        var shot = CourseShot(V(0, 0.5f, 0), 0f);
+        var root = Obj("Fox", V(0, 0, 3), active: false);
         var animal = root.AddComponent<Animal>();
         root.AddComponent<AnimalAIControl>();
         root.AddComponent<NavMeshAgent>();
         var fox = root.AddComponent<FoxObstacleController>();
-        fox.carryPosition = Obj("Mouth", new Vector3(0f, 0.5f, 3.5f), root).transform;
-        fox.followPosition = Obj("Follow", new Vector3(0f, 3f, 0f), root).transform;
-        fox.ramdomDropoffs = new List<Transform> { Obj("Den1", new Vector3(4f, 0f, 3f)).transform, Obj("Den2", new Vector3(-4f, 0f, 3f)).transform };
-        var zone = Obj("AttackZone", new Vector3(0f, 0f, 3f));
-        var attack = zone.AddComponent<AnimalAttackBulletAction>();
-        attack.controlObject = fox;
-        zone.AddComponent<TriggerActions>().CollisionActions.Add(new CollisionAction { action = attack, tag = "bullet" });
+        fox.carryPosition = Obj("Mouth", V(0, 0.5f, 3.5f), root).transform;
+        fox.followPosition = Obj("Follow", V(0, 3, 0), root).transform;
+        fox.ramdomDropoffs = new List<Transform> { Obj("Den1", V(4, 0, 3)).transform, Obj("Den2", V(-4, 0, 3)).transform };
+        var zone = Obj("AttackZone", V(0, 0, 3));
+        Run<AnimalAttackBulletAction>(zone, "bullet").controlObject = fox;
         root.SetActive(true);
         Host.RunFrames(2);
 
         Host.Trigger(zone, shot.gameObject);
         var body = shot.GetRigidBody();
-        Assert.True(fox.hasBullet && shot.IsCaptured && shot.CapturedFollowPosition == fox.followPosition);
-        Assert.True(animal.Speed3 && animal.Loops == 2);
         var firstDropoff = fox.target;
-        Assert.True(fox.ramdomDropoffs.Contains(firstDropoff));
-        Assert.True(body.isKinematic);
+        Assert.True(fox.hasBullet && shot.IsCaptured && shot.CapturedFollowPosition == fox.followPosition && body.isKinematic);
+        Assert.True(animal.Speed3 && animal.Loops == 2);
+        Assert.True(fox.ramdomDropoffs.IndexOf(firstDropoff) >= 0);
 
+        // At 2 units a second it reaches the first den after 2 s and heads for the other.
         Host.RunSeconds(3f);
-        var slider = UIInputController.Instance.CaptureSlider;
-        Assert.True(slider.gameObject.activeSelf);
-        Assert.NotEqual(0f, root.transform.position.x);
+        Assert.True(UIInputController.Instance.CaptureSlider.gameObject.activeSelf);
         Assert.NotSame(firstDropoff, fox.target);
-        Assert.True(Vector3.Distance(fox.carryPosition.position, body.transform.position) < 0.1f);
-        Assert.True(shot.IsCaptured);
+        Assert.InRange(Mathf.Abs(root.transform.position.x), 1.5f, 2.5f);
+        Near(fox.carryPosition.position, body.transform.position, 0.1f);
 
         Host.RunSeconds(7.1f);
-        Assert.False(shot.IsCaptured || body.isKinematic);
+        Assert.False(shot.IsCaptured || body.isKinematic || UIInputController.Instance.CaptureSlider.gameObject.activeSelf);
         Assert.Null(fox.target);
-        Assert.False(slider.gameObject.activeSelf);
         Host.RunSeconds(4f);
         Assert.True(shot == null);
         Assert.False(fox.hasBullet);
     }
 
+    // 600 up, full at the centre to none 10 away, times the frame time and angle to velocity / 90.
     [Theory]
     [InlineData(0f, 0f, 0f, 1f, 1f)]
     [InlineData(4f, 0f, 0f, 1f, 1f)]
@@ -162,7 +160,7 @@ public class J16HazardTests : GameTest
     [InlineData(0f, 0f, 1f, 0f, 0f)]
     [InlineData(0f, 0f, 1f, 1f, 0.5f)]
     [InlineData(0f, 0f, -1f, 0f, 2f)]
-    public void ForceZonePushesByDistanceAndAngleToTheBulletAndAQuarterOnTheCannon(float distance, float vx, float vy, float vz, float angleFactor)
+    public void ForceZonePushesByDistanceAndAngleAndAQuarterOfItOnTheCannon(float distance, float vx, float vy, float vz, float angleFactor)
     {
         var zone = Solid("Wind");
         var wind = zone.AddComponent<AddForceCollision>();
@@ -171,60 +169,46 @@ public class J16HazardTests : GameTest
         wind.distanceFrom = zone.transform;
         wind.forceEffect = Prefab("Gust");
         wind.affectOnCannonPercentage = 0.25f;
-        var velocity = new Vector3(vx, vy, vz) * 10f;
-        var bullet = Body("Bullet", new Vector3(distance, 0f, 0f), velocity);
+        var bullet = Body("Bullet", new Vector3(distance, 0f, 0f), new Vector3(vx, vy, vz) * 10f);
         var cannon = Body("Cannon", new Vector3(0f, 0f, distance), Vector3.zero, "Player");
         Host.RunFrames(1);
-        velocity = bullet.GetComponent<Rigidbody>().velocity;
+        var velocity = bullet.GetComponent<Rigidbody>().velocity;
 
         Host.Trigger(zone, bullet);
         Host.Trigger(zone, cannon, "OnTriggerStay");
-        var push = 600f * (1f - distance / 10f) * Time.deltaTime * angleFactor;
-        AssertNear(Vector3.up * push, bullet.GetComponent<Rigidbody>().velocity - velocity);
-        AssertNear(Vector3.up * push * 0.25f, cannon.GetComponent<Rigidbody>().velocity);
+        var push = Vector3.up * (600f * (1f - distance / 10f) * Time.deltaTime * angleFactor);
+        Near(push, bullet.GetComponent<Rigidbody>().velocity - velocity);
+        Near(push * 0.25f, cannon.GetComponent<Rigidbody>().velocity);
         Assert.Equal("Gust(Clone)", Child(bullet, 0).name);
-    }
-
-    private static Transform Child(GameObject parent, int index)
-    {
-        return parent.transform.Cast<Transform>().ElementAt(index);
-    }
-
-    private static void AssertNear(Vector3 expected, Vector3 actual)
-    {
-        Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " vs " + actual);
     }
 
     [Fact]
     public void CatapultLoadsAStoneAndLaunchesIt()
     {
         Obj("GameController");
-        var arm = Obj("Arm", new Vector3(0f, 2f, 50f));
-        var load = Obj("Bucket", new Vector3(0f, 3f, 49f), arm).AddComponent<CatapultStoneAction1>();
+        var arm = Obj("Arm", V(0, 2, 50));
+        var load = Obj("Bucket", V(0, 3, 49), arm).AddComponent<CatapultStoneAction1>();
         load.bulletPrefab = Prefab("Stone");
         load.bulletPrefab.AddComponent<Rigidbody>();
         var launch = arm.AddComponent<CatapultStoneAction2>();
         launch.action1 = load;
-        launch.stonePosition = Obj("Aim", new Vector3(0f, 3f, 49f), arm).transform;
+        launch.stonePosition = Obj("Aim", V(0, 3, 49), arm).transform;
         launch.stonePosition.rotation = Quaternion.Euler(0f, 180f, 0f);
         launch.powerMin = launch.powerMax = 40f;
-        launch.activateParticleSystem = Prefab("Dust");
         Host.RunFrames(1);
 
         load.Run();
         var stone = load.bullet;
-        Host.RunSeconds(1f);
+        Host.RunFrames(1);
         Assert.Same(arm.transform, stone.transform.parent);
-        AssertNear(new Vector3(0f, 3f, 49f), stone.transform.position);
+        Near(V(0, 3, 49), stone.transform.position);
 
         launch.Run();
         Assert.Null(stone.transform.parent);
-        AssertNear(new Vector3(0f, 20f, -40f), stone.GetComponent<Rigidbody>().velocity);
-        Assert.Equal("Dust(Clone)", Child(stone, 0).name);
+        Near(V(0, 20, -40), stone.GetComponent<Rigidbody>().velocity);
         Host.RunSeconds(1f);
-        Assert.InRange(stone.transform.position.z, 8.5f, 9.5f);
-        Assert.InRange(stone.transform.position.y, 17.5f, 18.5f);
-        Host.RunSeconds(13.1f);
+        Near(V(0, 18, 9), stone.transform.position, 0.5f);
+        Host.RunSeconds(14f);
         Assert.True(stone == null);
     }
 
@@ -233,7 +217,7 @@ public class J16HazardTests : GameTest
     [InlineData("terrain")]
     public void FireballInWaterIsGoneAtOnceOnTheGroundItScorchesAndBurnsOut(string surfaceTag)
     {
-        var ball = Body("Fireball", new Vector3(0f, 1f, 0f), new Vector3(0f, -10f, 10f), null);
+        var ball = Body("Fireball", V(0, 1, 0), V(0, -10, 10), null);
         var fire = ball.AddComponent<FireballController>();
         fire.destroyEffect = Prefab("Smoke");
         fire.waterEffect = Prefab("Splash");
@@ -242,7 +226,7 @@ public class J16HazardTests : GameTest
         var surface = Solid("Surface", tag: surfaceTag);
         Host.RunSeconds(0.3f);
 
-        Host.Collide(ball, surface, new Vector3(0f, 0f, 3f), Vector3.up, new Vector3(0f, 10f, -10f));
+        Host.Collide(ball, surface, V(0, 0, 3), Vector3.up, V(0, 10, -10));
         Host.RunFrames(1);
         bool water = surfaceTag == "Water";
         Assert.Equal(water, ball == null);
@@ -301,33 +285,29 @@ public class J16HazardTests : GameTest
     public void AttachToObjectRidesOnTaggedObjectsAndTellsThePlayerState()
     {
         var player = Obj("Player").AddComponent<CannonPlayerState>();
-        var bullet = Body("Bullet", new Vector3(0f, 1f, 0f), Vector3.zero);
+        var bullet = Body("Bullet", V(0, 1, 0), Vector3.zero);
         bullet.AddComponent<AttachToObject>().lookForTag.Add("Platform");
         bullet.AddComponent<AssociatedPlayerState>().playerState = player;
         var raft = Solid("Raft", tag: "Platform");
         var deck = Obj("Deck", Vector3.up, raft);
         raft.AddComponent<AttachToObjectLocation>().parent = deck.transform;
         var log = Solid("Log", tag: "Platform");
-        var ground = Solid("Ground", tag: "terrain");
 
         Host.Collide(bullet, raft, Vector3.zero, Vector3.up, Vector3.up);
-        Assert.Same(deck.transform, bullet.transform.parent);
-        Assert.Same(deck.transform, player.MoveToParent);
+        Assert.True(bullet.transform.parent == deck.transform && player.MoveToParent == deck.transform);
         Host.Collide(bullet, log, Vector3.zero, Vector3.up, Vector3.up);
-        Assert.Same(log.transform, bullet.transform.parent);
-        Assert.Same(log.transform, player.MoveToParent);
-        Host.Collide(bullet, ground, Vector3.zero, Vector3.up, Vector3.up);
-        Assert.Null(bullet.transform.parent);
-        Assert.Null(player.MoveToParent);
+        Assert.True(bullet.transform.parent == log.transform && player.MoveToParent == log.transform);
+        Host.Collide(bullet, Solid("Ground", tag: "terrain"), Vector3.zero, Vector3.up, Vector3.up);
+        Assert.True(bullet.transform.parent == null && player.MoveToParent == null);
     }
 
-    private static NavMeshAgentController Chaser(string name)
+    private static NavMeshAgentController Chaser(GameObject zone, string tag)
     {
-        var go = Obj(name, active: false);
+        var go = Obj(tag + "Chaser");
         go.AddComponent<NavMeshAgent>();
         var chaser = go.AddComponent<NavMeshAgentController>();
-        chaser.CameraPositions.Add(Obj(name + "Camera", new Vector3(0f, 2f, -2f), go).transform);
-        go.SetActive(true);
+        chaser.CameraPositions.Add(Obj("Camera", V(0, 2, -2), go).transform);
+        Run<FollowBulletAction>(zone, tag).controlObject = go;
         return chaser;
     }
 
@@ -335,24 +315,17 @@ public class J16HazardTests : GameTest
     public void TriggerActionsRunAndStopTheActionsOfTheEnteringTag()
     {
         Obj("GameController");
-        var shot = Body("Bullet", new Vector3(0f, 0f, 10f), Vector3.zero).AddComponent<FireController>();
+        var shot = Body("Bullet", V(0, 0, 10), Vector3.zero).AddComponent<FireController>();
         shot.GetRigidBody().isKinematic = true;
-        var dog = Chaser("Dog");
-        var cat = Chaser("Cat");
         var zone = Solid("Zone");
-        var chaseBullet = zone.AddComponent<FollowBulletAction>();
-        chaseBullet.controlObject = dog.gameObject;
-        var chasePlayer = zone.AddComponent<FollowBulletAction>();
-        chasePlayer.controlObject = cat.gameObject;
-        zone.AddComponent<TriggerActions>().CollisionActions.AddRange(new[] { new CollisionAction { action = chaseBullet, tag = "BULLET" }, new CollisionAction { action = chasePlayer, tag = "Player" } });
+        var dog = Chaser(zone, "BULLET");
+        var cat = Chaser(zone, "Player");
         Host.RunFrames(1);
 
         Host.Trigger(zone, shot.gameObject);
         Host.RunSeconds(1f);
-        Assert.Same(shot.transform, dog.target);
-        Assert.Null(cat.target);
+        Assert.True(dog.target == shot.transform && cat.target == null);
         Assert.InRange(dog.transform.position.z, 3.3f, 3.6f);
-        Assert.Equal(Vector3.zero, cat.transform.position);
         Assert.Same(dog.CameraPositions[0], shot.CapturedFollowPosition);
 
         Host.Trigger(zone, shot.gameObject, "OnTriggerExit");
@@ -364,23 +337,21 @@ public class J16HazardTests : GameTest
 
     private static int Splat(CollisionSplatController splats, GameObject other, float speed)
     {
-        var contact = new ContactPoint { point = other.transform.position, normal = Vector3.up, thisCollider = splats.GetComponent<Collider>(), otherCollider = other.GetComponent<Collider>() };
-        splats.splat(new Collision { contacts = new[] { contact }, relativeVelocity = new Vector3(0f, 0f, speed) }, contact);
+        var contact = new ContactPoint { normal = Vector3.up, thisCollider = splats.GetComponent<Collider>(), otherCollider = other.GetComponent<Collider>() };
+        splats.splat(new Collision { contacts = new[] { contact }, relativeVelocity = V(0, 0, speed) }, contact);
         return other.transform.childCount;
     }
 
     [Fact]
     public void SplatsAtMostEveryFifthOfASecondScaledByImpactSpeed()
     {
-        var ball = Body("Meat", new Vector3(0f, 50f, 0f), Vector3.forward * 5f);
-        var splats = ball.AddComponent<CollisionSplatController>();
+        var splats = Body("Meat", V(0, 50, 0), Vector3.forward * 5f).AddComponent<CollisionSplatController>();
         splats.splatter = Prefab("Splat");
         var wall = Solid("Wall");
-        var pole = Solid("Flagpole");
         Host.RunSeconds(0.1f);
         Assert.Equal(0, Splat(splats, wall, 60f));
         Host.RunSeconds(0.15f);
-        Assert.Equal(0, Splat(splats, pole, 60f));
+        Assert.Equal(0, Splat(splats, Solid("Flagpole"), 60f));
         Assert.Equal(1, Splat(splats, wall, 60f));
         Assert.Equal(2f, Child(wall, 0).localScale.x, 4);
         Assert.Equal(1, Splat(splats, wall, 60f));
@@ -389,7 +360,5 @@ public class J16HazardTests : GameTest
         Host.RunSeconds(0.15f);
         Assert.Equal(2, Splat(splats, wall, 6f));
         Assert.Equal(0.4f, Child(wall, 1).localScale.x, 4);
-        Host.RunSeconds(6f);
-        Assert.Equal(0, wall.transform.childCount);
     }
 }

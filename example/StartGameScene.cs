@@ -37,10 +37,33 @@ public static class StartGameScene
         controller.closeSpinButton = Child(menu, "CloseSpinButton");
         Child(controller.purchaseRestoreSuccess, "Message").AddComponent<UnityEngine.UI.Text>();
         Child(controller.purchaseRestoreError, "Message").AddComponent<UnityEngine.UI.Text>();
-        controller.tutorialHole = Child(menu, "TutorialHole").AddComponent<HoleInfo>();
-        controller.tutorialHole.gameObject.SetActive(false);
+        controller.tutorialHole = TutorialHole();
         menu.SetActive(true);
         return controller;
+    }
+
+    // The tutorial's hole prefab, an asset (under an inactive root) that outlives the menu: tee,
+    // pin with the "Hole" cup, and the intro camera.
+    private static HoleInfo TutorialHole()
+    {
+        var prefabs = new GameObject("TutorialPrefabs");
+        prefabs.SetActive(false);
+        Host.MakeAsset(prefabs);
+        var hole = Child(prefabs, "TutorialHole");
+        var info = hole.AddComponent<HoleInfo>();
+        info.par = 3;
+        var controller = hole.AddComponent<HoleController>();
+        controller.tee = Child(hole, "Tee").transform;
+        controller.pin = Child(hole, "Pin").transform;
+        controller.pin.localPosition = new Vector3(0f, 0f, 80f);
+        var cup = Child(controller.pin.gameObject, "Hole");
+        cup.tag = "Hole";
+        cup.AddComponent<CapsuleCollider>();
+        var intro = Child(hole, "IntroCamera");
+        intro.transform.localPosition = new Vector3(0f, 30f, 40f);
+        intro.AddComponent<Camera>();
+        intro.AddComponent<StartHoleCamera>();
+        return info;
     }
 
     private static GameObject Child(GameObject parent, string name)

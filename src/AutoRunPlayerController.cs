@@ -167,7 +167,7 @@ public class AutoRunPlayerController : MonoBehaviour {
                 isSpin = true;
                 var fireBehaviour = bullet.gameObject.GetComponent<FireController>();
                 if (fireBehaviour != null) {
-                    var diffTime = currentMove.waitMilliseconds - Convert.ToDouble(elaspedTime);
+                    var diffTime = currentMove.waitMilliseconds - Convert.ToDouble(elaspedTime) * 1000;
                     fireBehaviour.setSpinData(new Vector2(currentMove.spin_x, currentMove.spin_y), currentMove.spin_magnitude, currentMove.spin_speed, diffTime);
                 }
             }

@@ -56,8 +56,12 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
         }
 
         var game = GameController.Instance;
+        var player = getCannonPlayerState();
+        // Only the current player's shot is the live one; a race opponent replaying its recorded
+        // shot fires its bullet without the live player's inventory, controls, music or view.
+        bool live = player == game.GetCannonPlayerState();
         var data = game.bulletPrefabs[bullet - 1];
-        if (!data.isUnlocked)
+        if (live && !data.isUnlocked)
         {
             // None left of a paid bullet: the free one goes instead and becomes the current one.
             var free = game.bulletPrefabs.FirstOrDefault(x => x.overrideUnlocked);
@@ -67,7 +71,7 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
                 game.CurrentBullet = game.bulletPrefabs.IndexOf(free) + 1;
             }
         }
-        else if (!data.overrideUnlocked)
+        else if (live && !data.overrideUnlocked)
         {
             var owned = GameSettings.preferences.bulletInventory.Items.FirstOrDefault(x => x.Id == data.ID);
             if (owned != null)
@@ -77,7 +81,6 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
             }
         }
 
-        var player = getCannonPlayerState();
         Mulligan = new MulliganTransform() { Parent = transform.parent, Position = transform.parent != null ? transform.localPosition : transform.position, Strokes = 1 };
         MulliganComplete = false;
         // Where it shoots from, which a mulligan or a rolling cart may have changed since the
@@ -85,12 +88,15 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
         restPosition = transform.position;
         player.MoveToParent = null;
         player.Stroke++;
-        if (game.textController != null)
+        if (live && game.textController != null)
         {
             game.textController.SetStroke(player.Stroke);
         }
-        GameSettings.ShotPower = null;
-        GameSettings.MeterShotPower = null;
+        if (live)
+        {
+            GameSettings.ShotPower = null;
+            GameSettings.MeterShotPower = null;
+        }
 
         var from = firePoint != null ? firePoint : transform;
         shot = Instantiate(data.gameObject, from.position, from.rotation);
@@ -110,14 +116,14 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
 
         // The music, faded out while the shot was set up, swells with it.
         var music = GameMusicController.Instance;
-        if (music != null)
+        if (live && music != null)
         {
             music.FadeIn();
         }
 
         // The shot camera takes over from the player's camera and follows the bullet.
         var mainCamera = game.getMainCamera();
-        if (game.resumeShotCamera != null && mainCamera != null)
+        if (live && game.resumeShotCamera != null && mainCamera != null)
         {
             game.resumeShotCamera.transform.position = mainCamera.transform.position;
             game.resumeShotCamera.transform.rotation = mainCamera.transform.rotation;

@@ -64,6 +64,15 @@ public class GameController : QUARENEXBaseMonoBehaviour<GameController>
             {
                 materials.SetMaterial(GameSettings.CannonBarrelMaterial, GameSettings.CannonWheelMaterial);
             }
+            // In a race the players after the first (the live one) replay recorded moves.
+            if (GameSettings.isRace && i > 0)
+            {
+                var autoRun = player.AddComponent<AutoRunPlayerController>();
+                autoRun.tourIndex = GameSettings.tourIndex;
+                autoRun.courseIndex = GameSettings.courseIndex;
+                autoRun.hole = GameSettings.currentHoleNumber;
+                autoRun.playerNumber = i + 1;
+            }
             players.Add(player.GetComponent<CannonPlayerState>());
         }
         SetTurn(0);
@@ -165,7 +174,8 @@ public class GameController : QUARENEXBaseMonoBehaviour<GameController>
         for (int i = 1; i <= players.Count; i++)
         {
             int next = (currentPlayer + i) % players.Count;
-            if (!players[next].isHoleComplete)
+            // A race opponent replays on its own and never takes the live player's turn.
+            if (!players[next].isHoleComplete && players[next].GetComponent<AutoRunPlayerController>() == null)
             {
                 SetTurn(next);
                 return;

@@ -25,7 +25,9 @@ public class UIInputController : QUARENEXBaseMonoBehaviour<UIInputController>
         var game = GameController.Instance;
         var power = CannonPower.Instance;
         var accuracy = AccuracyControl.Instance != null ? AccuracyControl.Instance.powerControl : null;
-        if (game == null || power == null || accuracy == null || game.IsShooting() || game.isHoleComplete)
+        var player = game != null ? game.GetCannonPlayerState() : null;
+        // A player who has holed out (in a race, while the others still play) fires no more.
+        if (player == null || power == null || accuracy == null || game.IsShooting() || player.isHoleComplete)
         {
             return;
         }

@@ -95,6 +95,14 @@ public static class CourseScene
         game.looseCannonYardCalculation = Child(loosePanel, "Yards", Vector3.zero).AddComponent<Text>();
         game.textController = textController;
         game.resumeShotCamera = resumeShot;
+        // In tutorial mode the scene holds the tutorial's controller and its panel (an Image).
+        if (GameSettings.isTutorialMode)
+        {
+            holder.AddComponent<TutorialController>();
+            var panel = Child(canvas, "TutorialPanel", Vector3.zero);
+            panel.AddComponent<Image>();
+            panel.AddComponent<TutorialPanelController>();
+        }
 
         new[] { ground, canvas, music, aimMarker, holder }.ToList().ForEach(x => x.SetActive(true));
         return game;

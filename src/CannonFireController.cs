@@ -61,23 +61,27 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
         // shot fires its bullet without the live player's inventory, controls, music or view.
         bool live = player == game.GetCannonPlayerState();
         var data = game.bulletPrefabs[bullet - 1];
-        if (live && !data.isUnlocked)
+        if (live)
         {
-            // None left of a paid bullet: the free one goes instead and becomes the current one.
-            var free = game.bulletPrefabs.FirstOrDefault(x => x.overrideUnlocked);
-            if (free != null)
+            if (!data.isUnlocked)
             {
-                data = free;
-                game.CurrentBullet = game.bulletPrefabs.IndexOf(free) + 1;
+                // None left of a paid bullet: the free one goes instead and becomes the current
+                // one.
+                var free = game.bulletPrefabs.FirstOrDefault(x => x.overrideUnlocked);
+                if (free != null)
+                {
+                    data = free;
+                    game.CurrentBullet = game.bulletPrefabs.IndexOf(free) + 1;
+                }
             }
-        }
-        else if (live && !data.overrideUnlocked)
-        {
-            var owned = GameSettings.preferences.bulletInventory.Items.FirstOrDefault(x => x.Id == data.ID);
-            if (owned != null)
+            else if (!data.overrideUnlocked)
             {
-                owned.Count--;
-                GameSettings.preferences.Save();
+                var owned = GameSettings.preferences.bulletInventory.Items.FirstOrDefault(x => x.Id == data.ID);
+                if (owned != null)
+                {
+                    owned.Count--;
+                    GameSettings.preferences.Save();
+                }
             }
         }
 
@@ -88,15 +92,6 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
         restPosition = transform.position;
         player.MoveToParent = null;
         player.Stroke++;
-        if (live && game.textController != null)
-        {
-            game.textController.SetStroke(player.Stroke);
-        }
-        if (live)
-        {
-            GameSettings.ShotPower = null;
-            GameSettings.MeterShotPower = null;
-        }
 
         var from = firePoint != null ? firePoint : transform;
         shot = Instantiate(data.gameObject, from.position, from.rotation);
@@ -113,17 +108,28 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
         }
         lastShotPosition = flight.getBodyTransform().position;
         inFlight = true;
+        if (!live)
+        {
+            yield break;
+        }
+
+        if (game.textController != null)
+        {
+            game.textController.SetStroke(player.Stroke);
+        }
+        GameSettings.ShotPower = null;
+        GameSettings.MeterShotPower = null;
 
         // The music, faded out while the shot was set up, swells with it.
         var music = GameMusicController.Instance;
-        if (live && music != null)
+        if (music != null)
         {
             music.FadeIn();
         }
 
         // The shot camera takes over from the player's camera and follows the bullet.
         var mainCamera = game.getMainCamera();
-        if (live && game.resumeShotCamera != null && mainCamera != null)
+        if (game.resumeShotCamera != null && mainCamera != null)
         {
             game.resumeShotCamera.transform.position = mainCamera.transform.position;
             game.resumeShotCamera.transform.rotation = mainCamera.transform.rotation;

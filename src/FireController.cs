@@ -6,8 +6,8 @@ using UnityEngine;
 /// <summary>
 /// The bullet in flight. Fire launches it from its BulletData; spin bends it after its wait until
 /// it first touches something; hazards may capture and hold it. It ends once it has lain still
-/// for restSeconds after a collision, sank in water, went out of bounds or flew for
-/// maxFlightSeconds: it is destroyed and its cannon (AssociatedPlayerState) told where to go.
+/// for restSeconds after a collision, sank in water, went out of bounds or was out, uncaptured,
+/// for maxFlightSeconds: it is destroyed and its cannon (AssociatedPlayerState) told where to go.
 /// </summary>
 public class FireController : QUARENEXBaseMonoBehaviour<FireController>
 {
@@ -30,8 +30,8 @@ public class FireController : QUARENEXBaseMonoBehaviour<FireController>
 
     /// <summary>
     /// At rest: squared speed below restSqrVelocity for restSeconds after a collision, as
-    /// TestFireController treats its compare shot. Lost after maxFlightSeconds uncaptured in the
-    /// air, the time TestFireController gives a shot.
+    /// TestFireController treats its compare shot. Lost after maxFlightSeconds uncaptured without
+    /// coming to rest, the time TestFireController gives a shot.
     /// </summary>
     public float restSqrVelocity = 0.05f;
     public float restSeconds = 2f;

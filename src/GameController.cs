@@ -60,7 +60,7 @@ public class GameController : QUARENEXBaseMonoBehaviour<GameController>
             player.SetActive(true);
             // A prize skin chosen earlier goes on every cannon put in place.
             var materials = player.GetComponent<CannonMaterialController>();
-            if (materials != null && GameSettings.CannonBarrelMaterial != null)
+            if (materials != null)
             {
                 materials.SetMaterial(GameSettings.CannonBarrelMaterial, GameSettings.CannonWheelMaterial);
             }

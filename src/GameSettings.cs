@@ -184,8 +184,7 @@ public static class GameSettings
             currentHoleNumber = lastAttempt.CurrentHole;
             return;
         }
-        int holeCount = currentHolePrefabs.Count > 0 ? currentHolePrefabs.Count : TourCourseValue.HolesPerCourse;
-        preferences.Scoring.StartAttempt(tourIndex, courseIndex, holeCount);
+        preferences.Scoring.StartAttempt(tourIndex, courseIndex, currentHolePrefabs.Count);
     }
 
     /// <summary>

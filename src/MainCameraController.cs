@@ -26,10 +26,10 @@ public class MainCameraController : QUARENEXBaseMonoBehaviour<MainCameraControll
     }
 
     /// <summary>
-    /// The view goes off. The hole intro (and the shot camera) pass false: the camera keeps
-    /// following the cannon behind them, so the view is right when it comes back. The prize and
-    /// spin scenes pass true before hiding the player: the camera stops following too, until
-    /// EnableCamera.
+    /// The view goes off. The hole intro and the launch (for the shot camera) pass false: the
+    /// camera keeps following the cannon behind them, so the view is right when it comes back.
+    /// The prize and spin scenes pass true before hiding the player: the camera stops following
+    /// too, until EnableCamera.
     /// </summary>
     public void DisableCamera(bool stopFollowing)
     {

@@ -28,10 +28,6 @@ public class TouchDetail
     /// </summary>
     public Vector2 startPosition
     {
-        get
-        {
-            return positions.Count > 0 ? positions[0] : new Vector2(0, 0);
-        }
         set
         {
             positions = new List<Vector2>() { value };

@@ -111,9 +111,9 @@ public class TourCourseValue
     /// Medal thresholds in strokes over par: Gold at or under par, Silver up to 3 over, Bronze up
     /// to 6 over, no medal beyond.
     /// </summary>
-    public const int GoldMaxOverPar = 0;
-    public const int SilverMaxOverPar = 3;
-    public const int BronzeMaxOverPar = 6;
+    private const int GoldMaxOverPar = 0;
+    private const int SilverMaxOverPar = 3;
+    private const int BronzeMaxOverPar = 6;
 
     [Serializable]
     public class HoleScore

@@ -42,7 +42,7 @@ public class UIInputController : QUARENEXBaseMonoBehaviour<UIInputController>
         else if (accuracy.state == PowerControl.MeterState.Running)
         {
             accuracy.Stop();
-            var cannon = game.GetCurrentCannonPlayer().GetComponent<CannonFireController>();
+            var cannon = player.GetCannonFireController();
             cannon.Fire(GameSettings.ShotPower.Value, (accuracy.PowerRating - 0.5f) * 2f, 0f, 0f, cannon.waitForFire, game.CurrentBullet);
         }
         else

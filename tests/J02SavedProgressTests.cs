@@ -26,8 +26,8 @@ public class J02SavedProgressTests : GameTest
         p.achievementsUnlocked.Items.Add(new AchievementAwarded { Id = "ace", NextAvailable = 60 });
         p.Scoring.AddScore(1, 2, 27, 1, 4, 65.5f);
         GameSettings.MuteBackgroundMusic = true;
-        GameSettings.MuteSoundEffects = true;
-        GameSettings.MuteVibrations = false;
+        p.soundEffects = false;
+        p.canVibrate = true;
         p.Save();
         return p;
     }

@@ -138,8 +138,7 @@ public class J03TourSelectionTests : GameTest
             Host.SetTouches(touch);
             Host.RunFrames(1);
             touch.phase = i < moves ? TouchPhase.Moved : TouchPhase.Ended;
-            touch.deltaPosition = new Vector2(i < moves ? step : 0, 0);
-            touch.position += touch.deltaPosition;
+            touch.position += new Vector2(i < moves ? step : 0, 0);
         }
         Host.SetTouches();
         Host.RunFrames(150);

@@ -53,7 +53,8 @@ public class J06CameraTests : GameTest
         Assert.False(main.isCameraEnabled());
         Host.RunSeconds(1f);
         Assert.True(Vector3.Distance(shotCamera.transform.position, bullet.transform.position) < Vector3.Distance(main.transform.position, bullet.transform.position));
-        CourseScene.Land(bullet, Vector3.Scale(bullet.transform.position, new Vector3(1f, 0f, 1f)));
+        Vector3 above = bullet.transform.position;
+        CourseScene.Land(bullet, new Vector3(above.x, 0f, above.z));
         Host.RunSeconds(3f);
         Assert.True(shotCamera.activeSelf);
         Host.RunSeconds(4f);

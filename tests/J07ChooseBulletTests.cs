@@ -92,7 +92,7 @@ public class J07ChooseBulletTests : GameTest
 
     private static BulletButton[] Buttons(SelectBulletScene picker)
     {
-        return picker.GetComponentsInChildren<BulletButton>(true).OrderBy(b => b.name).ToArray();
+        return picker.gameObject.GetComponentsInChildren<BulletButton>(true).OrderBy(b => b.name).ToArray();
     }
 
     private static void AssertPickerClosedWithControlsBack()

@@ -88,7 +88,7 @@ public class J11SlotReelsTests : GameTest
             Assert.Contains(Enumerable.Range(0, 8), f => Quaternion.Angle(rotation, Quaternion.Euler(f * 45, 0, 0)) < 0.1f);
             // The prize is the reel's own face that looks to the front.
             Assert.Same(reels.wheels[i].transform, reels.prizes[i].transform.parent);
-            Assert.True(Quaternion.Angle(reels.prizes[i].transform.rotation, Quaternion.identity) < 0.1f, reels.prizes[i].Title);
+            Assert.True(Quaternion.Angle(reels.prizes[i].transform.rotation, Quaternion.Euler(0f, 0f, 0f)) < 0.1f, reels.prizes[i].Title);
         }
     }
 

@@ -141,7 +141,7 @@ public class J16HazardTests : GameTest
         Host.RunSeconds(3f);
         Assert.True(UIInputController.Instance.CaptureSlider.gameObject.activeSelf);
         Assert.NotSame(firstDropoff, fox.target);
-        Assert.InRange(Mathf.Abs(root.transform.position.x), 1.5f, 2.5f);
+        Assert.InRange(System.Math.Abs(root.transform.position.x), 1.5f, 2.5f);
         Near(fox.carryPosition.position, body.transform.position, 0.1f);
 
         Host.RunSeconds(7.1f);

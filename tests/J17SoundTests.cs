@@ -110,7 +110,7 @@ public class J17SoundTests : GameTest
         Assert.DoesNotContain(all, x => x.mute);
         Assert.InRange(menuMusic.volume, 0.045f, 0.055f);
 
-        GameSettings.MuteSoundEffects = true;
+        GameSettings.preferences.soundEffects = false;
         Host.RunFrames(2);
         Assert.Equal(new[] { false, true, true, false, true, true }, all.Select(x => x.mute));
         music.PlayWind();
@@ -120,7 +120,7 @@ public class J17SoundTests : GameTest
         GameController.Instance.playClick();
         Assert.False(GameController.Instance.clickSound.isPlaying);
 
-        GameSettings.MuteSoundEffects = false;
+        GameSettings.preferences.soundEffects = true;
         GameSettings.MuteBackgroundMusic = true;
         float menuVolume = menuMusic.volume;
         Host.RunFrames(30);
@@ -189,7 +189,7 @@ public class J17SoundTests : GameTest
         Assert.Equal(0.55f, sources[1].volume, 3);
 
         // Muted effects are not played at all.
-        GameSettings.MuteSoundEffects = true;
+        GameSettings.preferences.soundEffects = false;
         actions[0].GetComponent<AudioSource>().Stop();
         actions[0].Run();
         Host.RunFrames(2);

@@ -63,7 +63,7 @@ public class J21SceneHelperTests : GameTest
         var image = fader.AddComponent<Image>();
         var text = fader.AddComponent<Text>();
         var fade = fader.AddComponent<ColorFadeEffect>();
-        fade.color1 = Color.black;
+        fade.color1 = new Color(0f, 0f, 0f);
         fade.color2 = Color.white;
         fade.speed = 1;
         var menu = Obj("Menu");
@@ -92,7 +92,7 @@ public class J21SceneHelperTests : GameTest
         Near(5 * path, mover.transform.rotation.eulerAngles.z, 0.05f);
         Near(mover.transform.position, follower.transform.position);
         Near(mover.transform.rotation.eulerAngles.z, follower.transform.rotation.eulerAngles.z);
-        float angle = 90 * doubled * Mathf.Deg2Rad;
+        float angle = 90 * doubled * ((float)Math.PI / 180f);
         Near(new Vector3(5 * (float)Math.Cos(angle), 0, -5 * (float)Math.Sin(angle)), orbiter.transform.position);
         Near(seconds, image.color.r);
         Near(seconds, text.color.g);
@@ -108,7 +108,7 @@ public class J21SceneHelperTests : GameTest
         menu.SetActive(false);
         Assert.Equal(-100f, menu.transform.localPosition.y);
         body.StopAnimation();
-        Assert.Equal(Vector3.one, body.transform.localScale);
+        Assert.Equal(new Vector3(1f, 1f, 1f), body.transform.localScale);
     }
 
     [Fact]
@@ -151,7 +151,7 @@ public class J21SceneHelperTests : GameTest
         Near(0.01f, seaCopy.mainTextureOffset.y, 0.0001f);
         Near(0, lakeCopy.mainTextureOffset.x, 0.0001f);
         Assert.False(pondScroll.enabled);
-        Assert.Equal(Vector2.zero, water.mainTextureOffset);
+        Assert.Equal(new Vector2(0f, 0f), water.mainTextureOffset);
     }
 
     [Fact]
@@ -330,8 +330,8 @@ public class J21SceneHelperTests : GameTest
         var rect = safe.GetComponent<RectTransform>();
         Assert.Equal(new Vector2(left, 0), rect.offsetMin);
         Assert.Equal(new Vector2(right, top), rect.offsetMax);
-        Assert.Equal(Vector3.one * scale, logo.transform.localScale);
-        Assert.Equal(Vector2.zero, bounds.panel.anchorMin);
+        Assert.Equal(new Vector3(scale, scale, scale), logo.transform.localScale);
+        Assert.Equal(new Vector2(0f, 0f), bounds.panel.anchorMin);
         Assert.Equal(new Vector2(1, 1), bounds.panel.anchorMax);
     }
 

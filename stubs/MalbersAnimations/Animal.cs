@@ -20,9 +20,9 @@ namespace MalbersAnimations
         private float stunTime;
 
         public int Loops { get; set; } = 1;
-        public float Speed { get; set; } = 1f;
-        public bool Speed1 { get; set; }
-        public bool Speed2 { get; set; }
+        public float Speed { private get; set; } = 1f;
+        public bool Speed1 { private get; set; }
+        public bool Speed2 { private get; set; }
         public bool Speed3 { get; set; }
         public UnityEvent OnAttack { get; } = new UnityEvent();
 

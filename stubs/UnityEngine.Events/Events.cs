@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UnityEvent and UnityAction: listeners are really added, removed and invoked.
+// Stand-in for the Unity engine's UnityEvent and UnityAction: listeners are really added and invoked.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -16,12 +16,7 @@ namespace UnityEngine.Events
             calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            calls.Remove(call);
-        }
-
-        public void Invoke()
+        internal void Invoke()
         {
             foreach (UnityAction call in calls.ToArray())
             {
@@ -39,12 +34,7 @@ namespace UnityEngine.Events
             calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            calls.Remove(call);
-        }
-
-        public void Invoke(T0 arg0)
+        internal void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in calls.ToArray())
             {

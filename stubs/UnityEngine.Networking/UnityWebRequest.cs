@@ -14,7 +14,7 @@ namespace UnityEngine.Networking
         public string text { get { return data == null ? null : Encoding.UTF8.GetString(data); } }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
+    internal class UnityWebRequestAsyncOperation : AsyncOperation
     {
         private readonly Task task;
 

@@ -143,7 +143,7 @@ namespace UnityEngine.Purchasing
             Host.OnReset += () => approvals.Clear();
         }
 
-        // Host-side, for tests only: the next purchase of this product is approved (ProcessPurchase)
+        // Host call, for tests only: the next purchase of this product is approved (ProcessPurchase)
         // instead of failing. Only a test's own call may approve; the game and the example never call this.
         public static void ApproveNextPurchase(string productId)
         {

@@ -21,12 +21,12 @@ namespace UnityEngine.UI
         private float max = 1f;
         private float current;
 
+        // The setter is a host call: the scene wires the fill.
         public RectTransform fillRect { get; set; }
 
         // The value stays within 0..maxValue.
         public float maxValue
         {
-            get { return max; }
             set { max = value; current = Mathf.Clamp(current, 0f, max); }
         }
 

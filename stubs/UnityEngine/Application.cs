@@ -19,6 +19,7 @@ namespace UnityEngine
         AutoRotation = 5
     }
 
+    // The setters are host calls (Host.Reset, tests).
     public static class Application
     {
         public static bool isEditor { get; set; }
@@ -30,9 +31,10 @@ namespace UnityEngine
     {
         private static ScreenOrientation orientationValue = ScreenOrientation.Portrait;
 
+        // The width and height setters are host calls (Host.Reset, tests).
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
-        public static int sleepTimeout { get; set; }
+        public static int sleepTimeout { private get; set; }
 
         // Turning to landscape or portrait swaps width and height when needed; AutoRotation keeps them.
         public static ScreenOrientation orientation

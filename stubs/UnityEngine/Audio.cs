@@ -12,7 +12,7 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool mute { get; set; }
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
+        public bool playOnAwake { private get; set; } = true;
 
         // Playing lasts until Stop or Pause.
         public bool isPlaying { get; private set; }

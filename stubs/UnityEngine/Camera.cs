@@ -6,9 +6,8 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        // Unity's defaults: vertical field of view 60 degrees, near clip plane 0.3.
+        // Unity's default vertical field of view, in degrees.
         private const float FieldOfView = 60f;
-        private const float NearClipPlane = 0.3f;
 
         private static readonly List<Camera> enabledCameras = new List<Camera>();
 
@@ -54,14 +53,13 @@ namespace UnityEngine
             float vx = position.x / Math.Max(1, Screen.width) * 2f - 1f;
             float vy = position.y / Math.Max(1, Screen.height) * 2f - 1f;
             Vector3 local = new Vector3(vx * halfWidth, vy * halfHeight, position.z);
-            return transform.position + transform.rotation * local;
+            return transform.position + Quaternion.Rotate(transform.rotation, local);
         }
 
-        // The ray starts on the near clip plane and points away from the camera.
+        // Only passed on to Physics.Raycast, which hits nothing.
         public Ray ScreenPointToRay(Vector3 pos)
         {
-            Vector3 origin = ScreenToWorldPoint(new Vector3(pos.x, pos.y, NearClipPlane));
-            return new Ray(origin, (origin - transform.position).normalized);
+            return new Ray();
         }
     }
 }

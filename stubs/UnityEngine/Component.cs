@@ -45,11 +45,6 @@ namespace UnityEngine
         {
             return go.GetComponentsInChildren<T>();
         }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return go.GetComponentsInChildren<T>(includeInactive);
-        }
     }
 
     public class Behaviour : Component

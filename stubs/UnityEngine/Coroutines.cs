@@ -19,6 +19,7 @@ namespace UnityEngine
     {
         internal bool done;
 
+        // Read by the coroutine scheduler; a web request's operation overrides it.
         public virtual bool isDone { get { return done; } }
     }
 

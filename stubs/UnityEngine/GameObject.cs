@@ -15,7 +15,8 @@ namespace UnityEngine
         {
         }
 
-        // Created active, in the scene being built or else the active scene.
+        // Host call (scene builders create objects this way): created active, in the scene being
+        // built or else the active scene.
         public GameObject(string name)
         {
             this.name = name;
@@ -26,8 +27,9 @@ namespace UnityEngine
             Loop.objects.Add(this);
         }
 
+        // The setter is also a host call (a scene tags its objects, e.g. "MainCamera").
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
+        public int layer { internal get; set; }
         public Transform transform { get { return transformValue; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfValue; } }
@@ -96,7 +98,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponents<T>()
+        internal T[] GetComponents<T>()
         {
             var found = new List<T>();
             foreach (Component c in components)

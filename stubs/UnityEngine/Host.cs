@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
+    // Every public member is a host call.
     public static class Host
     {
         // Every Debug.Log/LogError line and engine notice, in order.
@@ -14,7 +15,7 @@ namespace UnityEngine
         public static bool Echo;
 
         // Raised by Reset, after the engine's own state is cleared, for stand-ins that keep statics.
-        public static event Action OnReset;
+        internal static event Action OnReset;
 
         // Destroys every object without messages; clears scenes, builders, pending loads, coroutines,
         // time, input, screen and application settings and the log; PlayerPrefs are emptied and read

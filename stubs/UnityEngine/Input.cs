@@ -25,11 +25,11 @@ namespace UnityEngine
         Canceled = 4
     }
 
+    // The setters are host calls: the host builds the touches it passes to Host.SetTouches.
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
         public int tapCount { get; set; }
     }

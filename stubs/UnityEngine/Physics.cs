@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
         Impulse = 1,
         VelocityChange = 2,
         Acceleration = 5
@@ -18,9 +17,9 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
+        public float mass { get; } = 1f;
+        public float drag { get; }
+        public float angularDrag { get; } = 0.05f;
         public Vector3 centerOfMass { get; set; }
 
         public void AddForce(Vector3 force, ForceMode mode)
@@ -30,7 +29,7 @@ namespace UnityEngine
 
         public void AddRelativeForce(Vector3 force, ForceMode mode)
         {
-            velocity += Change(transform.rotation * force, mode);
+            velocity += Change(Quaternion.Rotate(transform.rotation, force), mode);
         }
 
         // Unit inertia: torque changes angular velocity like force changes velocity.
@@ -48,7 +47,6 @@ namespace UnityEngine
         {
             switch (mode)
             {
-                case ForceMode.Force: return f * (Loop.FixedStep / mass);
                 case ForceMode.Acceleration: return f * Loop.FixedStep;
                 case ForceMode.Impulse: return f / mass;
                 default: return f;
@@ -78,7 +76,8 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public float angularVelocity { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
+        // Host call: set as a scene would (not read by the game).
+        public float angularDrag { internal get; set; } = 0.05f;
 
         // Unit inertia, applied over one fixed step.
         public void AddTorque(float torque)
@@ -99,7 +98,7 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public PhysicMaterial material { get; set; }
+        public PhysicMaterial material { get; }
 
         // No bounds are kept: the collider's position.
         public Vector3 ClosestPointOnBounds(Vector3 position)
@@ -122,6 +121,7 @@ namespace UnityEngine
     {
     }
 
+    // The setters are host calls: Host.Collide and tests build contacts as the physics engine would.
     public struct ContactPoint
     {
         public Vector3 point { get; set; }
@@ -130,22 +130,16 @@ namespace UnityEngine
         public Collider otherCollider { get; set; }
     }
 
+    // The setters are host calls, like ContactPoint's.
     public class Collision
     {
         public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
         public Vector3 relativeVelocity { get; set; }
     }
 
+    // Nothing reads a ray back: Physics.Raycast finds no collider.
     public struct Ray
     {
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            this.origin = origin;
-            this.direction = direction.normalized;
-        }
-
-        public Vector3 origin { get; }
-        public Vector3 direction { get; }
     }
 
     public struct RaycastHit

@@ -5,11 +5,12 @@ namespace UnityEngine
 {
     public class Material : Object
     {
+        // Host call: a scene's material.
         public Material()
         {
         }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             name = source.name;
             mainTexture = source.mainTexture;
@@ -25,9 +26,9 @@ namespace UnityEngine
         private Material shared;
         private Material own;
 
+        // Host call: the material a scene gives the renderer.
         public Material sharedMaterial
         {
-            get { return own ?? shared; }
             set { shared = value; own = null; }
         }
 
@@ -53,7 +54,7 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Color color { get; set; } = Color.white;
+        public Color color { private get; set; } = Color.white;
     }
 
     public class TextMesh : Component
@@ -68,8 +69,8 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
+        public int width { get; internal set; }
+        public int height { get; internal set; }
     }
 
     public enum TextureFormat

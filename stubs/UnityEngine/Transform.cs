@@ -30,9 +30,9 @@ namespace UnityEngine
             set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
         }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
+        public Vector3 forward { get { return Quaternion.Rotate(rotation, Vector3.forward); } }
+        public Vector3 right { get { return Quaternion.Rotate(rotation, Vector3.right); } }
+        public Vector3 up { get { return Quaternion.Rotate(rotation, Vector3.up); } }
 
         // Setting keeps the world position, rotation and scale, as Unity does.
         public Transform parent
@@ -102,13 +102,13 @@ namespace UnityEngine
 
         private Vector3 ToWorld(Vector3 p)
         {
-            Vector3 v = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, p);
+            Vector3 v = localPositionValue + Quaternion.Rotate(localRotationValue, Vector3.Scale(localScaleValue, p));
             return parentValue == null ? v : parentValue.ToWorld(v);
         }
 
         private Vector3 ToLocal(Vector3 p)
         {
-            Vector3 v = Quaternion.Inverse(localRotationValue) * ((parentValue == null ? p : parentValue.ToLocal(p)) - localPositionValue);
+            Vector3 v = Quaternion.Rotate(Quaternion.Inverse(localRotationValue), (parentValue == null ? p : parentValue.ToLocal(p)) - localPositionValue);
             return new Vector3(Div(v.x, localScaleValue.x), Div(v.y, localScaleValue.y), Div(v.z, localScaleValue.z));
         }
 
@@ -155,7 +155,7 @@ namespace UnityEngine
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
+            position = point + Quaternion.Rotate(q, position - point);
             rotation = q * rotation;
         }
     }

@@ -41,8 +41,6 @@ namespace UnityEngine
         // Null while downloading and after success.
         public string error { get { return download.IsCompleted ? failure : null; } }
 
-        public byte[] bytes { get { return download.IsCompleted && data != null ? data : new byte[0]; } }
-
         public void LoadImageIntoTexture(Texture2D texture)
         {
             if (!download.IsCompleted || failure != null || data == null || data.Length == 0)

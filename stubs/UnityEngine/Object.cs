@@ -201,7 +201,7 @@ namespace UnityEngine
                 bool script = type.Assembly != typeof(Object).Assembly;
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (script && (!f.IsPublic || f.IsNotSerialized))
+                    if (script && (!f.IsPublic || f.IsDefined(typeof(NonSerializedAttribute), false)))
                     {
                         continue;
                     }

@@ -130,4 +130,31 @@ public class J01MainMenuTests : GameTest
         Assert.True(menu.spinForPrize.activeSelf);
         Assert.False(menu.removeAdsButton.activeSelf);
     }
+
+    [Fact]
+    public void ResetButtonsClearWhatTheyName()
+    {
+        var menu = StartMenu();
+        var saved = GameSettings.preferences;
+        saved.helpLevel = 3;
+        saved.prizeLevel = 4;
+        saved.spinLevel = 2;
+        saved.skins = new List<string> { "Gold" };
+        saved.Scoring.AddScore(0, 0, 36, 1, 4, 60f);
+        saved.Save();
+
+        menu.resetHelpLevel();
+        menu.resetCannonSkins();
+        menu.showSettingsPanel();
+        menu.resetAchievements();
+        Restart();
+        var read = GameSettings.preferences;
+        Assert.Equal(0, read.helpLevel);
+        Assert.DoesNotContain("Gold", read.skins);
+        Assert.Equal(0, read.prizeLevel);
+        Assert.Equal(0, read.spinLevel);
+        Assert.Empty(GameSettings.GetTourCourseScore(0, 0));
+        Assert.True(GameSettings.CurrentDateTime >= read.nextPrizeOn);
+        Assert.Equal(new[] { "MainPanel" }, Shown(StartMenu()));
+    }
 }

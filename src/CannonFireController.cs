@@ -159,7 +159,7 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
     }
 
     /// <summary>
-    /// From the bullet that came to rest (null: lost, the cannon stays where it was put).
+    /// From the bullet that came to rest (null: lost, the cannon goes back where it fired from).
     /// </summary>
     internal void BulletFinished(Vector3? rest)
     {

@@ -245,7 +245,7 @@ public class FireController : QUARENEXBaseMonoBehaviour<FireController>
     }
 
     /// <summary>
-    /// rest is where the cannon goes; null (lost) leaves it where it was.
+    /// rest is where the cannon goes; null (lost) puts it back where it fired from.
     /// </summary>
     private void Finish(Vector3? rest)
     {

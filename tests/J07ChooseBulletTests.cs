@@ -95,7 +95,7 @@ public class J07ChooseBulletTests : GameTest
         return picker.gameObject.GetComponentsInChildren<BulletButton>(true).OrderBy(b => b.name).ToArray();
     }
 
-    private static void AssertPickerClosedWithControlsBack()
+    internal static void AssertPickerClosedWithControlsBack()
     {
         Host.RunFrames(1);
         Assert.Null(SelectBulletScene.Instance);

@@ -71,13 +71,10 @@ public class J13RewardedAdTests : GameTest
 
     private static void AssertBombEquippedAndPickerClosed()
     {
-        Host.RunFrames(3);
+        Host.RunFrames(2);
+        J07ChooseBulletTests.AssertPickerClosedWithControlsBack();
         Assert.Equal(1, Bombs());
         Assert.Equal("Bomb", GameController.Instance.bulletPrefabs[GameController.Instance.CurrentBullet - 1].Title);
-        Assert.Null(SelectBulletScene.Instance);
-        Assert.False(GameSettings.isDialogOpen);
-        Assert.True(UIInputController.Instance.changeMeatButton.activeSelf);
-        Assert.True(GuageController.Instance.gameObject.activeSelf);
     }
 
     [Fact]

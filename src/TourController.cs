@@ -98,15 +98,14 @@ public class TourController : MonoBehaviour
         {
             courseId = 0;
         }
-        // The course is read while its list is still shown: hidden objects are not found.
-        SelectCourseTour courseTour = coursePanel.GetComponentInChildren<SelectCourseTour>();
-        var courseItem = courseTour != null ? courseTour.GetSelectedCourse(courseId) : null;
         resetPanels();
         selectedCoursePanel.SetActive(true);
+        SelectCourseTour courseTour = coursePanel.GetComponentInChildren<SelectCourseTour>();
         SelectedCourseItem selectedCourse = selectedCoursePanel.GetComponentInChildren<SelectedCourseItem>();
 
         if (courseTour != null)
         {
+            var courseItem = courseTour.GetSelectedCourse(courseId);
             // selectedCourse is used without a null check, so the selected panel must contain a
             // SelectedCourseItem.
             selectedCourse.setCourseItem(courseItem);

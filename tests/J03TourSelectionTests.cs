@@ -52,6 +52,8 @@ public class J03TourSelectionTests : GameTest
     }
 
     // Three tours of two courses; each course lists H1, an entry without a hole, H2, H3 (par 3 each).
+    // The course lists stand beside the course panel, which showSelectedCoursePanel hides before it
+    // reads the chosen card.
     private void BuildTour(string name)
     {
         var root = new GameObject(name);
@@ -63,7 +65,7 @@ public class J03TourSelectionTests : GameTest
         list.unlockIAPPanel = Child(root, "UnlockPanel");
         for (int t = 0; t < 3; t++)
         {
-            list.tourPanels.Add(Child(tour.coursePanel, "Courses" + (t + 1)));
+            list.tourPanels.Add(Child(root, "Courses" + (t + 1)));
             for (int c = 0; c < 2; c++)
             {
                 var card = Child(list.tourPanels[t], "Course").AddComponent<CourseItem>();
@@ -301,7 +303,9 @@ public class J03TourSelectionTests : GameTest
     public void PracticeHandsOverOneHole(string argument, int holeNumber, string hole)
     {
         OpenCourse("1");
+        tour.showPracticeCourse();
         tour.practiceCourse(argument);
+        Assert.True(tour.loadingPanel.activeSelf);
         Assert.Equal(hole, GameSettings.currentHolePrefabs.Select(x => x.name).SingleOrDefault());
         Assert.Equal(new[] { holeNumber, 0, 1 }, new[] { GameSettings.currentHoleNumber, GameSettings.tourIndex, GameSettings.courseIndex });
         Assert.False(GameSettings.isCampaignMode);

@@ -127,10 +127,11 @@ namespace UnityEngine
             return Collect<T>(includeInactive, new List<T>()).ToArray();
         }
 
-        // Depth first, this object first; inactive objects only when asked.
-        internal List<T> Collect<T>(bool includeInactive, List<T> found)
+        // Depth first, this object first; the object asked is always searched, its inactive
+        // children only when asked.
+        internal List<T> Collect<T>(bool includeInactive, List<T> found, bool asked = true)
         {
-            if (includeInactive || activeInHierarchy)
+            if (asked || includeInactive || activeInHierarchy)
             {
                 foreach (Component c in components)
                 {
@@ -141,7 +142,7 @@ namespace UnityEngine
                 }
                 foreach (Transform child in transformValue.children)
                 {
-                    child.go.Collect(includeInactive, found);
+                    child.go.Collect(includeInactive, found, false);
                 }
             }
             return found;

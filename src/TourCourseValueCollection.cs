@@ -152,20 +152,17 @@ public class TourCourseValue
     }
 
     /// <summary>
-    /// Strokes relative to par, null until a hole is in. A complete attempt is measured against
-    /// the course par; an unfinished one against the course par's share for the holes played
-    /// (rounded).
+    /// Strokes relative to the course par, null until the attempt is complete.
     /// </summary>
     public int? Score
     {
         get
         {
-            if (holes.Count == 0)
+            if (!isComplete)
             {
                 return null;
             }
-            int par = isComplete ? coursePar : (int)Math.Round(coursePar * (double)holes.Count / holeCount);
-            return holes.Sum(x => x.score) - par;
+            return holes.Sum(x => x.score) - coursePar;
         }
     }
 

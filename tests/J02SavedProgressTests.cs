@@ -54,7 +54,7 @@ public class J02SavedProgressTests : GameTest
         Assert.Equal(60, award.NextAvailable);
         var attempt = Assert.Single(GameSettings.GetTourCourseScore(1, 2));
         Assert.Equal(2, attempt.CurrentHole);
-        Assert.Equal(4 - 3, attempt.Score);
+        Assert.Equal(4, attempt.holes.Single().score);
         Assert.Equal("00:01:05", attempt.TimeElapsed);
         Assert.True(GameSettings.MuteBackgroundMusic);
         Assert.True(GameSettings.MuteSoundEffects);

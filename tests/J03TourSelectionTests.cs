@@ -267,8 +267,7 @@ public class J03TourSelectionTests : GameTest
     [InlineData("", "T1 C1|9|---|---|N/A|starNone|playButton")]
     [InlineData("443 323", "T1 C1|9|-1|00:01:00|N/A|starGold|playButton")]
     [InlineData("344", "T1 C1|9|+2|00:01:00|N/A|starSilver|playButton")]
-    [InlineData("34", "T1 C1|9|---|00:00:40|N/A|starNone|resumeButton restartButton")]
-    [InlineData("3", "T1 C1|9|---|00:00:20|N/A|starNone|resumeButton restartButton")]
+    [InlineData("34", "T1 C1|9|---|---|N/A|starNone|resumeButton restartButton")]
     public void SelectedPanelShowsTheBestOfTheSavedAttempts(string attempts, string shown)
     {
         // Attempt k takes 20 * k seconds a hole.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class J05FinishCourseTests : GameTest
@@ -49,6 +50,33 @@ public class J05FinishCourseTests : GameTest
         return seconds;
     }
 
+    // The best time that the selected-course panel shows for tour 1, course 2.
+    private static string BestTimeShown()
+    {
+        var card = new GameObject("Course").AddComponent<CourseItem>();
+        card.tourId = 1;
+        card.courseId = 2;
+        var selected = card.gameObject.AddComponent<SelectedCourseItem>();
+        foreach (var f in typeof(CourseItem).GetFields().Concat(typeof(SelectedCourseItem).GetFields()))
+        {
+            var owner = f.DeclaringType == typeof(CourseItem) ? (Component)card : selected;
+            if (f.FieldType == typeof(Text))
+            {
+                f.SetValue(owner, new GameObject(f.Name).AddComponent<Text>());
+            }
+            else if (f.FieldType == typeof(Image))
+            {
+                f.SetValue(owner, new GameObject(f.Name).AddComponent<Image>());
+            }
+            else if (f.FieldType == typeof(GameObject))
+            {
+                f.SetValue(owner, new GameObject(f.Name));
+            }
+        }
+        selected.setCourseItem(card);
+        return selected.timeValueText.text;
+    }
+
     [Fact]
     public void CoursePlayedToItsEndIsSavedAndTheMenuReopensTheTour()
     {
@@ -66,6 +94,12 @@ public class J05FinishCourseTests : GameTest
         Assert.Equal(3, attempt.Score);
         Assert.Equal(TimeSpan.FromSeconds((int)seconds).ToString(@"hh\:mm\:ss"), attempt.TimeElapsed);
         Assert.Equal(TourCourseValue.Achievement.Silver, attempt.Rating);
+
+        // A new attempt left after its first hole keeps the complete round's best time.
+        PlayCourse(false);
+        PlayHole(4);
+        Restart();
+        Assert.Equal(attempt.TimeElapsed, BestTimeShown());
     }
 
     [Theory]

@@ -192,8 +192,8 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
     /// <summary>
     /// The landing at the chosen power (ShotPower, else the running meter, else full) and at full
     /// power, with the chosen shot's apex. The flight is followed under gravity until a raycast
-    /// meets a collider (its tag tells out of bounds and green) or it falls back to the cart's
-    /// height, whose flat ground gives the landing normal (up).
+    /// meets a collider (its tag tells out of bounds and green, its normal the landing's) or it
+    /// falls back to the cart's height, whose flat ground gives the landing normal (up).
     /// </summary>
     private void Estimate(BulletData data)
     {
@@ -201,19 +201,21 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
         float power = GameSettings.ShotPower ?? GameSettings.MeterShotPower ?? 1f;
         Vector3 apex;
         bool outOfBounds, onGreen;
-        GameSettings.EstimatedShotLocation = Trace(from.position, FireController.LaunchVelocity(data, from, power, 0f), out apex, out outOfBounds, out onGreen);
+        Vector3 normal;
+        GameSettings.EstimatedShotLocation = Trace(from.position, FireController.LaunchVelocity(data, from, power, 0f), out apex, out outOfBounds, out onGreen, out normal);
+        GameSettings.EstimatedShotRotation = normal;
         GameSettings.EstimatedShotHighPoint = apex;
         GameSettings.EstimatedOOB = outOfBounds;
         GameSettings.EstimantedOnGreen = onGreen;
-        GameSettings.EstimatedShotMaxLocation = Trace(from.position, FireController.LaunchVelocity(data, from, 1f, 0f), out apex, out outOfBounds, out onGreen);
-        GameSettings.EstimatedShotRotation = Vector3.up;
-        GameSettings.EstimatedShotMaxRotation = Vector3.up;
+        GameSettings.EstimatedShotMaxLocation = Trace(from.position, FireController.LaunchVelocity(data, from, 1f, 0f), out apex, out outOfBounds, out onGreen, out normal);
+        GameSettings.EstimatedShotMaxRotation = normal;
     }
 
-    private Vector3 Trace(Vector3 start, Vector3 velocity, out Vector3 apex, out bool outOfBounds, out bool onGreen)
+    private Vector3 Trace(Vector3 start, Vector3 velocity, out Vector3 apex, out bool outOfBounds, out bool onGreen, out Vector3 normal)
     {
         outOfBounds = false;
         onGreen = false;
+        normal = Vector3.up;
         float g = -FireController.Gravity.y;
         float drop = start.y - transform.position.y;
         float flightTime = (velocity.y + (float)Math.Sqrt(Math.Max(0f, velocity.y * velocity.y + 2f * g * drop))) / g;
@@ -228,6 +230,7 @@ public class CannonFireController : QUARENEXBaseMonoBehaviour<CannonFireControll
             {
                 outOfBounds = hit.collider.tag == "OutOfBounds";
                 onGreen = hit.collider.tag.ToLower().Contains("green");
+                normal = hit.normal;
                 return hit.point;
             }
             previous = next;

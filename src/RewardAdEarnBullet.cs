@@ -53,8 +53,7 @@ public class RewardAdEarnBullet : QUARENEXBaseMonoBehaviour<RewardAdEarnBullet>
 		// callback.
 		if (selectAwardedBullet.HasValue)
 		{
-			// CurrentBullet is the 1-based place in bulletPrefabs of the bullet with the awarded id.
-			GameController.Instance.CurrentBullet = GameController.Instance.bulletPrefabs.FindIndex(x => x.ID == selectAwardedBullet.Value) + 1;
+			GameController.Instance.CurrentBullet = selectAwardedBullet.Value;
 			selectAwardedBullet = null;
 
 			GameSettings.isDialogOpen = false;

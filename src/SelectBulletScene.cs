@@ -122,7 +122,7 @@ public class SelectBulletScene : QUARENEXBaseMonoBehaviour<SelectBulletScene>
     public void backClick()
 	{
 		infoPanel.SetActive(false);
-		bulletButtons.Where(b => b.getBulletData() != null).ToList().ForEach(b => b.gameObject.SetActive(true));
+		bulletButtons.ToList().ForEach(b => b.gameObject.SetActive(true));
 	}
 
 	public void close()

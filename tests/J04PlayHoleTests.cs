@@ -114,7 +114,7 @@ public class J04PlayHoleTests : GameTest
     {
         var game = StartHole();
         var items = GameSettings.preferences.bulletInventory.Items;
-        items.First(x => x.Id == 3).Count = 1;
+        items.Add(new BulletInventory() { Id = 2, Count = 1 });
         items.Add(new BulletInventory() { Id = 1, Count = 5 });
         System.Func<int, int> saved = id => new UserPreferences().bulletInventory.Items.First(x => x.Id == id).Count;
 
@@ -122,7 +122,7 @@ public class J04PlayHoleTests : GameTest
         game.CurrentBullet = 2;
         var bomb = CourseScene.Shoot();
         Assert.Equal("Bomb(Clone)", bomb.name);
-        Assert.Equal(0, saved(3));
+        Assert.Equal(0, saved(2));
         CourseScene.Land(bomb, new Vector3(0f, 0f, 60f));
         Host.RunSeconds(2.1f);
 

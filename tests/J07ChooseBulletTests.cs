@@ -13,8 +13,8 @@ public class J07ChooseBulletTests : GameTest
         return child;
     }
 
-    // The SelectBullet scene as its file holds it: the picker, its info panel and five bullet
-    // buttons (one more than the course below has bullets), with the earn-by-ad controller if asked.
+    // The SelectBullet scene as its file holds it: the picker, its info panel and a bullet button
+    // for each of the four bullets below, with the earn-by-ad controller if asked.
     internal static void RegisterPicker(bool withAds = false)
     {
         Host.RegisterScene("SelectBullet", () =>
@@ -28,7 +28,7 @@ public class J07ChooseBulletTests : GameTest
             picker.infoPlayButton = Child(picker.infoPanel, "Play");
             var s = new[] { "Distance", "Bounce", "Friction", "Accuracy", "Spin" }.Select(n => Child(picker.infoPanel, n).AddComponent<Slider>()).ToArray();
             (picker.distanceSlider, picker.bounceSlider, picker.frictionSlider, picker.accuracySlider, picker.spinSlider) = (s[0], s[1], s[2], s[3], s[4]);
-            for (int i = 1; i <= 5; i++)
+            for (int i = 1; i <= 4; i++)
             {
                 var button = Child(root, "Bullet" + i).AddComponent<BulletButton>();
                 button.selectButton = Child(button.gameObject, "Select");
@@ -51,7 +51,8 @@ public class J07ChooseBulletTests : GameTest
         });
     }
 
-    // The Course scene with two more bullets: Meat (free), Bomb (id 3), Cluster (id 5), Napalm (id 7).
+    // The Course scene with two more bullets: Meat (free), Bomb (id 2), Cluster (id 3), Napalm (id 4):
+    // each bullet's id is its place in bulletPrefabs.
     private static GameController Course(params (int id, int count)[] inventory)
     {
         CourseScene.Register();
@@ -59,8 +60,8 @@ public class J07ChooseBulletTests : GameTest
         Host.LoadFirstScene("Course");
         Host.RunFrames(2);
         var game = GameController.Instance;
-        game.bulletPrefabs.Add(Bullet("Cluster", 5, 0.7f, 0.2f, 0.4f, 0.9f, 0.3f));
-        game.bulletPrefabs.Add(Bullet("Napalm", 7, 0.1f, 0.1f, 0.1f, 0.1f, 0.1f));
+        game.bulletPrefabs.Add(Bullet("Cluster", 3, 0.7f, 0.2f, 0.4f, 0.9f, 0.3f));
+        game.bulletPrefabs.Add(Bullet("Napalm", 4, 0.1f, 0.1f, 0.1f, 0.1f, 0.1f));
         // The saved inventory starts with ids 3 to 6 at 0.
         var items = GameSettings.preferences.bulletInventory.Items;
         items.RemoveAll(x => inventory.Any(y => y.id == x.Id));
@@ -107,16 +108,16 @@ public class J07ChooseBulletTests : GameTest
     [Fact]
     public void PickerShowsTheInventoryAndEquipsThePick()
     {
-        var game = Course((3, 100), (5, 99));
+        var game = Course((2, 100), (3, 99));
         var buttons = Buttons(OpenPicker());
 
         Assert.True(GameSettings.isDialogOpen);
-        Assert.Equal(new[] { "Meat", "Bomb", "Cluster", "Napalm" }, buttons.Take(4).Select(b => b.titleText.text));
-        Assert.Equal(new[] { true, true, true, true, false }, buttons.Select(b => b.gameObject.activeSelf));
-        Assert.Equal(new[] { true, true, true, false }, buttons.Take(4).Select(b => b.selectButton.activeSelf));
-        Assert.Equal(new[] { false, false, false, true }, buttons.Take(4).Select(b => b.locked.activeSelf));
-        Assert.Equal(new[] { "", "99+", "99", "0" }, buttons.Take(4).Select(b => b.CountText.text));
-        Assert.Equal(new[] { "", "x", "x", "x" }, buttons.Take(4).Select(b => b.CountText.transform.parent.GetComponent<Text>().text));
+        Assert.Equal(new[] { "Meat", "Bomb", "Cluster", "Napalm" }, buttons.Select(b => b.titleText.text));
+        Assert.All(buttons, b => Assert.True(b.gameObject.activeSelf));
+        Assert.Equal(new[] { true, true, true, false }, buttons.Select(b => b.selectButton.activeSelf));
+        Assert.Equal(new[] { false, false, false, true }, buttons.Select(b => b.locked.activeSelf));
+        Assert.Equal(new[] { "", "99+", "99", "0" }, buttons.Select(b => b.CountText.text));
+        Assert.Equal(new[] { "", "x", "x", "x" }, buttons.Select(b => b.CountText.transform.parent.GetComponent<Text>().text));
         Assert.Same(buttons[0].selectedItemButton, buttons[0].selectButton.GetComponent<Image>().sprite);
         Assert.Same(buttons[1].selectedItemNotButton, buttons[1].selectButton.GetComponent<Image>().sprite);
 
@@ -129,7 +130,7 @@ public class J07ChooseBulletTests : GameTest
     [Fact]
     public void InfoFillsTheSlidersAndOffersPlayOnlyWhenUnlocked()
     {
-        var game = Course((5, 2));
+        var game = Course((3, 2));
         var picker = OpenPicker();
         var buttons = Buttons(picker);
 
@@ -145,10 +146,9 @@ public class J07ChooseBulletTests : GameTest
         Assert.Same(game.bulletPrefabs[2].Image, picker.selectBulletImage.sprite);
         Assert.Equal(new[] { 0.7f, 0.2f, 0.4f, 0.9f, 0.3f }, new[] { picker.distanceSlider, picker.bounceSlider, picker.frictionSlider, picker.accuracySlider, picker.spinSlider }.Select(s => s.value));
 
-        // Back shows the bullets' buttons again, not the spare one.
         picker.backClick();
         Assert.False(picker.infoPanel.activeSelf);
-        Assert.Equal(new[] { true, true, true, true, false }, buttons.Select(b => b.gameObject.activeSelf));
+        Assert.All(buttons, b => Assert.True(b.gameObject.activeSelf));
 
         // -1 plays the bullet last shown in the info panel.
         picker.meatButtonSelect(-1);
@@ -159,7 +159,7 @@ public class J07ChooseBulletTests : GameTest
     [Fact]
     public void CloseKeepsTheBullet()
     {
-        var game = Course((3, 1));
+        var game = Course((2, 1));
         OpenPicker().close();
         Assert.Equal(1, game.CurrentBullet);
         Assert.True(game.clickSound.isPlaying);

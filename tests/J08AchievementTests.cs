@@ -66,7 +66,7 @@ public class J08AchievementTests : GameTest
 
     private static BulletInventory Bombs()
     {
-        return GameSettings.preferences.bulletInventory.Items.First(x => x.Id == 3);
+        return GameSettings.preferences.bulletInventory.Items.First(x => x.Id == 2);
     }
 
     private static void Dismiss(bool byTouch)
@@ -163,7 +163,7 @@ public class J08AchievementTests : GameTest
     public void NotAchievableGrantsTheRewardWithoutKeepingARecord()
     {
         var bullet = new GameObject("Bomb").AddComponent<BulletData>();
-        bullet.ID = 3;
+        bullet.ID = 2;
         var bombs = Template<AchievementBullet>("Bomb Bonus", false);
         bombs.Bullet = bullet;
         bombs.NotAchievable = true;

@@ -143,6 +143,7 @@ public class J11SlotReelsTests : GameTest
             var game = root.AddComponent<GameController>();
             game.playerPrefab = cannon;
             game.bulletPrefabs.Add(Child(root, "Bullet").AddComponent<BulletData>());
+            game.bulletPrefabs[0].ID = 1;
             game.ControlsContainer = Child(Child(root, "Canvas"), "Controls");
             root.SetActive(true);
         });

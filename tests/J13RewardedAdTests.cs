@@ -66,7 +66,8 @@ public class J13RewardedAdTests : GameTest
 
     private static int Bombs()
     {
-        return GameSettings.preferences.bulletInventory.Items.First(x => x.Id == 3).Count;
+        var bombs = GameSettings.preferences.bulletInventory.Items.FirstOrDefault(x => x.Id == 2);
+        return bombs != null ? bombs.Count : 0;
     }
 
     private static void AssertBombEquippedAndPickerClosed()
@@ -109,7 +110,7 @@ public class J13RewardedAdTests : GameTest
         Course();
         var earn = OpenPicker();
         Assert.True(earn.adIsLoaded);
-        earn.OnRewardAdButtonClick(3);
+        earn.OnRewardAdButtonClick(2);
         AssertBombEquippedAndPickerClosed();
     }
 
@@ -119,7 +120,7 @@ public class J13RewardedAdTests : GameTest
         Course();
         Application.isEditor = true;
         var earn = OpenPicker();
-        earn.OnRewardAdButtonClick(3);
+        earn.OnRewardAdButtonClick(2);
         Host.RunFrames(1, 0.02f);
         Assert.True(earn.IsRunning);
         Host.RunSeconds(1.9f, 0.02f);

@@ -146,6 +146,7 @@ namespace UnityEngine
     {
         public Collider collider { get; }
         public Vector3 point { get; }
+        public Vector3 normal { get; }
     }
 
     public struct RaycastHit2D

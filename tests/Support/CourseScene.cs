@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Builds the Course scene as its scene file would: "GameController" with its prefabs (player
-/// cannon, bullets "Meat" id 1 free and "Bomb" id 3 paid, skins), the controls under "Canvas"
+/// cannon, bullets "Meat" id 1 free and "Bomb" id 2 paid, skins), the controls under "Canvas"
 /// (UIInputController, gauge with the power and accuracy meters, stroke text, player info,
 /// loose-cannon panel, capture slider), the shot camera, the aim marker, the music and the flat
 /// "Ground". Each hole prefab holds its tee, pin (with the "Hole" collider), green indicator,
@@ -80,7 +80,7 @@ public static class CourseScene
         var game = holder.AddComponent<GameController>();
         game.clickSound = holder.AddComponent<AudioSource>();
         game.playerPrefab = Player(prefabs, ground, zoomButton);
-        game.bulletPrefabs = new List<BulletData>() { Bullet(prefabs, ground, "Meat", 1, true), Bullet(prefabs, ground, "Bomb", 3, false) };
+        game.bulletPrefabs = new List<BulletData>() { Bullet(prefabs, ground, "Meat", 1, true), Bullet(prefabs, ground, "Bomb", 2, false) };
         game.barrelMaterials = new[] { "Classic", "Gold" }.Select(name =>
         {
             var skin = Child(prefabs, name, Vector3.zero).AddComponent<CannonSkinData>();

@@ -7,7 +7,7 @@ using Xunit;
 
 public class J14PurchaseTests : GameTest
 {
-    private const string RestoreFailed = "In App Purchases attempt to restore has failed. Please try again.";
+    private const string RestoreSucceeded = "In App Purchases have been successfully restored!";
 
     public J14PurchaseTests()
     {
@@ -136,14 +136,18 @@ public class J14PurchaseTests : GameTest
     [InlineData(RuntimePlatform.IPhonePlayer, true)]
     [InlineData(RuntimePlatform.OSXPlayer, true)]
     [InlineData(RuntimePlatform.Android, false)]
-    public void RestoreShowsTheErrorOnlyOnApplePlatforms(RuntimePlatform platform, bool apple)
+    public void RestoreIsOfferedOnlyOnApplePlatforms(RuntimePlatform platform, bool apple)
     {
         var menu = Menu();
         Application.platform = platform;
         IAPController.Instance.RestorePurchases();
-        Assert.Equal(apple, menu.purchaseRestoreError.activeSelf);
-        Assert.False(menu.purchaseRestoreSuccess.activeSelf);
-        Assert.Equal(apple, menu.purchaseRestoreError.getAllChildComponents<Text>().Single().text == RestoreFailed);
-        Assert.False(MCGIAPUtility.PurchasesRestored.Value);
+        Host.RunFrames(2);
+        // The store answers after the call has returned, so nothing has failed when it is read.
+        Assert.Equal(apple, menu.purchaseRestoreSuccess.activeSelf);
+        Assert.False(menu.purchaseRestoreError.activeSelf);
+        Assert.Equal(apple, menu.purchaseRestoreSuccess.getAllChildComponents<Text>().Single().text == RestoreSucceeded);
+        FreshProcessStatics();
+        Assert.Equal(apple, MCGIAPUtility.PurchasesRestored.Value);
+        Assert.False(MCGIAPUtility.IsTourUnlocked(1));
     }
 }

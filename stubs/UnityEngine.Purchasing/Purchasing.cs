@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's in-app purchasing (billing): no store is reached and every purchase fails unpaid, unless a test's own call approved it.
+// Stand-in for the Unity engine's in-app purchasing (billing): no store is reached and every purchase fails unpaid, unless a test's own call approved it; a restore finishes on the next frame with nothing to restore.
 using System;
 using System.Collections.Generic;
 
@@ -188,10 +188,11 @@ namespace UnityEngine.Purchasing
                 return this is T extension ? extension : default(T);
             }
 
-            // Nothing can be restored: the callback reports failure.
+            // As a store does, answers after the call has returned, on the next frame: the restore
+            // finished. Nothing was bought, so nothing is restored and no purchase is processed.
             public void RestoreTransactions(Action<bool> callback)
             {
-                callback(false);
+                Loop.pendingLoads.Add(() => callback(true));
             }
         }
     }

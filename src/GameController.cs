@@ -184,11 +184,13 @@ public class GameController : QUARENEXBaseMonoBehaviour<GameController>
     }
 
     /// <summary>
-    /// Only the current player's camera is on (unless the shot camera still has the view), and
-    /// the stroke text shows that player's strokes.
+    /// Only the current player's camera is on (unless the shot camera still has the view: a new
+    /// player's camera then stays off and the shot camera comes back to it), and the stroke text
+    /// shows that player's strokes.
     /// </summary>
     private void SetTurn(int index)
     {
+        bool passed = index != currentPlayer;
         currentPlayer = index;
         for (int i = 0; i < players.Count; i++)
         {
@@ -203,6 +205,11 @@ public class GameController : QUARENEXBaseMonoBehaviour<GameController>
         if (mainCamera != null && (resumeShotCamera == null || !resumeShotCamera.gameObject.activeInHierarchy))
         {
             mainCamera.EnableCamera();
+        }
+        else if (mainCamera != null && passed)
+        {
+            mainCamera.DisableCamera(false);
+            resumeShotCamera.SetMainCamera(mainCamera, null);
         }
 
         if (textController != null)

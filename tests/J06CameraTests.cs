@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -62,6 +63,36 @@ public class J06CameraTests : GameTest
         Assert.True(main.isCameraEnabled());
         Near(main.transform.position, shotCamera.transform.position, 0.5f);
         Near(main.CameraPosition.transform.position, main.transform.position);
+    }
+
+    [Fact]
+    public void WithTwoPlayersTheShotCameraHandsTheViewToTheNextPlayer()
+    {
+        Restart();
+        GameSettings.LocalMultiplayerCount = 2;
+        CourseScene.Register();
+        Host.LoadFirstScene("Course");
+        Host.RunSeconds(3f);
+        Tap();
+        var game = GameController.Instance;
+        var shotCamera = game.resumeShotCamera.gameObject;
+        var bullet = CourseScene.Shoot(60, 30);
+        Host.RunSeconds(1f);
+        Vector3 above = bullet.transform.position;
+        CourseScene.Land(bullet, new Vector3(above.x, 0f, above.z));
+
+        // The turn passes while the shot camera still has the view: one camera is live at a time.
+        for (int frame = 0; frame < 600; frame++)
+        {
+            Host.RunFrames(1);
+            int live = MainCameraController.Instances.Distinct().Count(x => x.isCameraEnabled()) + (shotCamera.activeSelf ? 1 : 0);
+            Assert.Equal(1, live);
+        }
+        var second = game.getMainCamera();
+        Assert.Equal(0, game.GetCannonPlayerState().Stroke);
+        Assert.False(shotCamera.activeSelf);
+        Assert.True(second.isCameraEnabled());
+        Near(second.transform.position, shotCamera.transform.position, 0.5f);
     }
 
     [Fact]

@@ -148,13 +148,14 @@ public class GameController : QUARENEXBaseMonoBehaviour<GameController>
     }
 
     /// <summary>
-    /// Every player has holed out.
+    /// Every player has holed out, but for race opponents that have no recorded moves for the
+    /// hole and so never play it.
     /// </summary>
     public bool isHoleComplete
     {
         get
         {
-            return players.Count > 0 && players.All(x => x.isHoleComplete);
+            return players.Count > 0 && players.All(x => x.isHoleComplete || x.GetComponent<AutoRunPlayerController>() != null && x.GetComponent<AutoRunPlayerController>().playerData == null);
         }
     }
 

@@ -43,6 +43,8 @@ public class J19RaceReplayTests : GameTest
     [Fact]
     public void OpponentReplaysItsRecordingOfTheHole()
     {
+        StartGameScene.Register();
+        GameSettings.currentHolePrefabs = CourseScene.Holes(2);
         var game = StartRace(1, 0.5f);
         var live = game.GetCannonPlayerState();
         var opponent = Opponent(3);
@@ -96,6 +98,15 @@ public class J19RaceReplayTests : GameTest
         Assert.NotNull(state.getTotalHoleElaspedTime());
         Assert.Equal(moves.Count(x => x.fire), state.Stroke);
         RunUntil(() => new[] { 2, 4 }.All(x => Opponent(x).GetComponent<CannonPlayerState>().isHoleComplete));
+
+        // Hole 2 has no recording: its opponents hold nothing up, and the course ends after it.
+        CourseScene.HoleOut(live.gameObject);
+        RunUntil(() => GameSettings.currentHoleNumber == 2 && GameController.Instance != game && GameController.Instance != null);
+        Host.RunFrames(1);
+        Assert.All(new[] { 2, 3, 4 }, x => Assert.Null(Opponent(x).playerData));
+        CourseScene.HoleOut(GameController.Instance.GetCurrentCannonPlayer());
+        RunUntil(() => StartGameController.Instance != null);
+        Assert.True(GameSettings.isCourseComplete);
     }
 
     [Fact]

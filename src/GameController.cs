@@ -155,7 +155,11 @@ public class GameController : QUARENEXBaseMonoBehaviour<GameController>
     {
         get
         {
-            return players.Count > 0 && players.All(x => x.isHoleComplete || x.GetComponent<AutoRunPlayerController>() != null && x.GetComponent<AutoRunPlayerController>().playerData == null);
+            return players.Count > 0 && players.All(x =>
+            {
+                var autoRun = x.GetComponent<AutoRunPlayerController>();
+                return x.isHoleComplete || autoRun != null && autoRun.playerData == null;
+            });
         }
     }
 

@@ -88,16 +88,25 @@ public class J03TourSelectionTests : GameTest
                 }
             }
         }
-        var go = tour.selectedCoursePanel = Child(root, "SelectedCourse");
-        var s = go.AddComponent<SelectedCourseItem>();
-        foreach (var f in typeof(SelectedCourseItem).GetFields())
-        {
-            var ui = f.FieldType == typeof(Text) ? (Component)Ui<Text>(go, "") : f.FieldType == typeof(Image) ? Ui<Image>(go, "") : null;
-            f.SetValue(s, ui ?? (f.FieldType == typeof(Sprite) ? new Sprite { name = f.Name } : (object)Child(go, f.Name)));
-        }
+        tour.selectedCoursePanel = Child(root, "SelectedCourse");
+        FillFields(tour.selectedCoursePanel.AddComponent<SelectedCourseItem>());
         tour.selectedCoursePractice = Child(root, "Practice");
         tour.loadingPanel = Child(root, "Loading");
         root.SetActive(true);
+    }
+
+    // Each Text, Image, Sprite and GameObject field of the component gets a new one, under its
+    // object (a Text showing "", a sprite or object named for the field).
+    internal static void FillFields(Component owner)
+    {
+        foreach (var f in owner.GetType().GetFields())
+        {
+            var ui = f.FieldType == typeof(Text) ? (Component)Ui<Text>(owner.gameObject, "") : f.FieldType == typeof(Image) ? Ui<Image>(owner.gameObject, "") : null;
+            if (ui != null || f.FieldType == typeof(Sprite) || f.FieldType == typeof(GameObject))
+            {
+                f.SetValue(owner, ui ?? (f.FieldType == typeof(Sprite) ? new Sprite { name = f.Name } : (object)Child(owner.gameObject, f.Name)));
+            }
+        }
     }
 
     private static GameObject Child(GameObject parent, string name)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class J05FinishCourseTests : GameTest
@@ -57,22 +56,8 @@ public class J05FinishCourseTests : GameTest
         card.tourId = 1;
         card.courseId = 2;
         var selected = card.gameObject.AddComponent<SelectedCourseItem>();
-        foreach (var f in typeof(CourseItem).GetFields().Concat(typeof(SelectedCourseItem).GetFields()))
-        {
-            var owner = f.DeclaringType == typeof(CourseItem) ? (Component)card : selected;
-            if (f.FieldType == typeof(Text))
-            {
-                f.SetValue(owner, new GameObject(f.Name).AddComponent<Text>());
-            }
-            else if (f.FieldType == typeof(Image))
-            {
-                f.SetValue(owner, new GameObject(f.Name).AddComponent<Image>());
-            }
-            else if (f.FieldType == typeof(GameObject))
-            {
-                f.SetValue(owner, new GameObject(f.Name));
-            }
-        }
+        J03TourSelectionTests.FillFields(card);
+        J03TourSelectionTests.FillFields(selected);
         selected.setCourseItem(card);
         return selected.timeValueText.text;
     }

@@ -44,7 +44,7 @@ public class AchievementController : QUARENEXBaseMonoBehaviour<AchievementContro
         elaspedTime  = 0f;
     }
 
-    void FixedUpdate()
+    void Update()
     {
         // Time only starts counting once the award has been granted.
         if(_achievement == null || !_achievement.isComplete)
@@ -52,7 +52,7 @@ public class AchievementController : QUARENEXBaseMonoBehaviour<AchievementContro
             return;
         }
 
-        // Inside FixedUpdate, deltaTime is the fixed step, so this counts scaled game time.
+        // deltaTime is scaled, so this counts scaled game time.
         elaspedTime += Time.deltaTime;
 
         if (elaspedTime > maxElaspedTime)

@@ -82,6 +82,8 @@ public class J08AchievementTests : GameTest
             Host.SetKey(KeyCode.Space, true);
             Host.RunFrames(1, 0.02f);
             Host.SetKey(KeyCode.Space, false);
+            // The release comes on a frame too short for a fixed step.
+            Host.RunFrames(1, 0.002f);
             Host.RunFrames(2, 0.02f);
         }
     }

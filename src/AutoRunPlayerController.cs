@@ -94,7 +94,7 @@ public class AutoRunPlayerController : MonoBehaviour {
         else if (currentMove.fire) {
             // If the next fire is from another position, entries up to the last one still at this
             // position are dropped when that entry precedes that fire. Removal starts after a spin
-            // step, or at the start if there is none.
+            // step, or at the start if there is none; a spin after that entry drops nothing.
             var findFireMoveIndex = playerData.FindIndex(x => x.fire);
             if (findFireMoveIndex > -1 && new Vector3(playerData[findFireMoveIndex].root_position_x, playerData[findFireMoveIndex].root_position_y, playerData[findFireMoveIndex].root_position_z) != new Vector3(currentMove.root_position_x, currentMove.root_position_y, currentMove.root_position_z)) {
                 var spinMove = playerData.FindIndex(x => x.spin);
@@ -105,7 +105,7 @@ public class AutoRunPlayerController : MonoBehaviour {
                 // Positions compare after ToString("00"), which rounds to whole units; for
                 // example, 12.4 gives "12" and 3.6 gives "04".
                 var findEndIndex = playerData.FindLastIndex(x => x.root_position_x.ToString("00") == currentMove.root_position_x.ToString("00") && x.root_position_y.ToString("00") == currentMove.root_position_y.ToString("00") && x.root_position_z.ToString("00") == currentMove.root_position_z.ToString("00"));
-                if (findEndIndex < findFireMoveIndex)
+                if (findEndIndex < findFireMoveIndex && findEndIndex > spinMove)
                     playerData.RemoveRange(spinMove + 1, findEndIndex - spinMove);
             }
         }

@@ -137,6 +137,19 @@ public class J19RaceReplayTests : GameTest
     }
 
     [Fact]
+    public void ASpinBeforeAShotFromAnotherPlaceIsReplayed()
+    {
+        StartRace(2, 0f);
+        var opponent = Opponent(2);
+        var state = opponent.GetComponent<CannonPlayerState>();
+        Func<bool, NetworkObjectData> move = fire => new NetworkObjectData() { fire = fire, spin = !fire, fire_power = 0.3f, currentBullet = 1, root_position_x = 5, waitMilliseconds = 100 };
+        opponent.playerData = new List<NetworkObjectData>() { new NetworkObjectData() { fire = true, fire_power = 0.3f, currentBullet = 1 }, move(false), move(true), new NetworkObjectData() { holeComplete = true, root_position_x = 5 } };
+
+        RunUntil(() => state.isHoleComplete);
+        Assert.Equal(2, state.Stroke);
+    }
+
+    [Fact]
     public void RecordingIsChosenAtRandomAmongThoseForTheHoleAndPlayer()
     {
         var picks = Enumerable.Range(0, 40).Select(x => PlayerAutoRunMoves.GetFileData(0, 0, 1, 2)).Distinct().ToList();

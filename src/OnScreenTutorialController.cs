@@ -114,6 +114,8 @@ public class OnScreenTutorialController : MonoBehaviour
             }
             
             StartCoroutine(Pause(3));
+            // Started once: Update stops here while the pause runs on.
+            enabled = false;
             
             return;
         }

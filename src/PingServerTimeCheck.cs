@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -67,7 +68,8 @@ public class PingServerTimeCheck : MonoBehaviour
                 var cleanDateTime = data.Replace("\"", string.Empty);
 
                 DateTime serverTime = DateTime.MinValue;
-                if (!DateTime.TryParse(cleanDateTime, out serverTime))
+                // A zone marker or offset is turned to UTC; a time without one is taken as it is.
+                if (!DateTime.TryParse(cleanDateTime, null, DateTimeStyles.AdjustToUniversal, out serverTime))
                 {
                     serverTime = DateTime.MinValue;
                     _errorMessage = "Invalid date time conversion";

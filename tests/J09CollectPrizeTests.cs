@@ -255,6 +255,26 @@ public class J09CollectPrizeTests : GameTest
         }
     }
 
+    [Fact]
+    public void ServerTimeWithItsZoneIsInSyncOnADeviceInAnotherZone()
+    {
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            using (var server = new TimeServer(() => "\"" + DateTime.UtcNow.ToString("o") + "\""))
+            {
+                OpenPrizeFromMenu(server.Url);
+                Assert.True(GameSettings.timeCheckStatus.Status);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", null);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
     [Theory]
     [InlineData("down", NoConnection)]
     [InlineData("not a date", BadReply)]

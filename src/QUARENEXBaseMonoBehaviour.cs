@@ -4,7 +4,7 @@ using System.Linq;
 public class QUARENEXBaseMonoBehaviour<T> : UnityEngine.MonoBehaviour where T : UnityEngine.MonoBehaviour, new()
 {
     /// <summary>
-    /// Shared across every object of the same T; destroyed entries are pruned on read.
+    /// Shared across every object of the same T; destroyed and repeated entries are pruned on read.
     /// </summary>
     private static List<T> _instances = new List<T>();
 
@@ -14,9 +14,9 @@ public class QUARENEXBaseMonoBehaviour<T> : UnityEngine.MonoBehaviour where T : 
         {
             if (_instances == null) _instances = new List<T>();
 
-            // Unity's overloaded null check drops destroyed objects, and a new list is built on
-            // each read.
-            _instances = _instances.Where(x => x != null).ToList();
+            // Unity's overloaded null check drops destroyed objects, an object added again (at
+            // OnEnable or on regained focus) is kept once, and a new list is built on each read.
+            _instances = _instances.Where(x => x != null).Distinct().ToList();
 
             return _instances;
         }

@@ -66,6 +66,16 @@ public class J01MainMenuTests : GameTest
         Assert.Contains("Play Bonus", string.Join("\n", Host.Log));
     }
 
+    [Fact]
+    public void TheMenuIsListedOnceAfterFocusComesBack()
+    {
+        StartMenu();
+        Host.Focus(false);
+        Host.Focus(true);
+        Host.Focus(true);
+        Assert.Single(StartGameController.Instances);
+    }
+
     [Theory]
     [InlineData("vs", 4, PlayerMode.LocalMultiplayer, true)]
     [InlineData("3", 3, PlayerMode.LocalMultiplayer, false)]

@@ -66,21 +66,21 @@ public class SocketClientController : MonoBehaviour
     }
 
     /// <summary>
-    /// Frame time accumulates here, and the send runs on its own thread, which resets the counter
-    /// after a ping so pings go out roughly every 5 seconds.
+    /// Frame time accumulates here, and the counter is reset here when a ping is due, so pings go
+    /// out roughly every 5 seconds; only the send runs on its own thread.
     /// </summary>
     IEnumerator Ping()
     {
         timeElasped += Time.deltaTime;
-        Thread thread = new Thread(x =>
+        if (timeElasped > 5)
         {
-            if (timeElasped > 5)
+            timeElasped = 0f;
+            Thread thread = new Thread(x =>
             {
                 client.SendRequest(client.ID, "Ping", "Game");
-                timeElasped = 0f;
-            }
-        });
-        thread.Start();
+            });
+            thread.Start();
+        }
         yield return 0;
     }
 

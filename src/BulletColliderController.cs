@@ -13,8 +13,8 @@ public class BulletColliderController : MonoBehaviour
 
 	private void OnCollisionEnter(Collision collision)
 	{
-		// Overwritten per collision, so a non-water hit clears it.
-		isInWater = collision.contacts.Any(x => x.otherCollider.tag == "Water");
+		// Set by a water hit and cleared only when the bullet leaves the water.
+		isInWater |= collision.contacts.Any(x => x.otherCollider.tag == "Water");
 		// Deferred query: Count() below and every listener enumeration rerun it, creating new
 		// CollidingObject instances each time.
 		IEnumerable<CollidingObject> collided = collision.contacts.Select(x =>
@@ -38,7 +38,7 @@ public class BulletColliderController : MonoBehaviour
 
 	private void OnCollisionExit(Collision collision)
 	{
-		isInWater = collision.contacts.Any(x => x.otherCollider.tag == "Water");
+		isInWater &= !collision.contacts.Any(x => x.otherCollider.tag == "Water");
 		IEnumerable<CollidingObject> collided = collision.contacts.Select(x =>
 		{
 			return new CollidingObject()

@@ -70,13 +70,13 @@ public class CannonCollisonController : MonoBehaviour
             isInWater = false;
             if (waterEffect != null)
                 Destroy(waterEffect);
-            // ResetCollision assumes both children were found whenever isInWater is true.
-            if (cannonBarrelCollider.center != _cannonBarrelColliderCenter)
+            // A child that Start did not find is skipped, as in FixedUpdate.
+            if (cannonBarrelCollider != null && cannonBarrelCollider.center != _cannonBarrelColliderCenter)
             {
                 cannonBarrelCollider.center = _cannonBarrelColliderCenter;
                 cannonBarrelCollider.height = _cannonBarrelColliderHeight;
             }
-            if (cannonBody.transform.localPosition != _cannonBodyLocalPosition)
+            if (cannonBody != null && cannonBody.transform.localPosition != _cannonBodyLocalPosition)
             {
                 cannonBody.transform.localPosition = _cannonBodyLocalPosition;
             }
@@ -195,7 +195,8 @@ public class CannonCollisonController : MonoBehaviour
             }
 
             //get how much it travelled back
-            if (originalLocation != null && transform.parent == null)
+            // Not while the cart rides on what its bullet stuck to.
+            if (originalLocation != null && _rigidBody.transform.parent == null)
             {
                 var distancenow = Vector3.Distance(_rigidBody.transform.position, GameController.Instance.GetHolePinPosition());
 

@@ -297,19 +297,19 @@ public class CollectPrizeController : MonoBehaviour
             GameController.Instance.ControlsContainer.transform.parent.gameObject.SetActive(true);
             MainCameraController.Instance.EnableCamera();
             GameController.Instance.GetCannonPlayerState().gameObject.SetActive(true);
-            // Applies the skin to the player cannon only when one was unwrapped this visit.
+            // Applies and reports the skin only when one was unwrapped this visit.
             if (previewCannon.gameObject.activeInHierarchy) {
                 var cannonMaterialController = GameController.Instance.GetCannonPlayerState().GetComponent<CannonMaterialController>();
                 if (cannonMaterialController != null) {
                     cannonMaterialController.SetMaterial(previewCannon.CannonBarrelMaterial, previewCannon.CannonWheelMaterial);
                 }
+                string eventName = "Skin Selection";
+                Dictionary<string, object> eventData = new Dictionary<string, object>()
+                {
+                    { "Material", previewCannon.CannonBarrelMaterial.name },
+                };
+                Analytics.CustomEvent(eventName, eventData);
             }
-            string eventName = "Skin Selection";
-            Dictionary<string, object> eventData = new Dictionary<string, object>()
-            {
-                { "Material", previewCannon.CannonBarrelMaterial.name },
-            };
-            Analytics.CustomEvent(eventName, eventData);
             GameController.Instance.OnSceneChangeContinue();
 
             UIInputController.Instance.gameObject.SetActive(true);

@@ -72,7 +72,7 @@ public class FollowEstimatedTarget : QUARENEXBaseMonoBehaviour<FollowEstimatedTa
             if (controller != null)
                 gameController = controller.GetComponent<GameController>();
         }
-        if (gameController.GetHole() == null)
+        if (gameController == null || gameController.GetHole() == null)
             return;
         if (accuracyMeter != null)
         {

@@ -60,7 +60,7 @@ public class AttachToObject : MonoBehaviour
             }
 
             // A contact that matches no tag detaches an object that has an associated state.
-            if (transform.parent != null)
+            if (transform.parent != null && !lookForTag.Any(x => contact.otherCollider.gameObject.tag == x))
             {
                 AssociatedPlayerState associatedPlayerState = GetComponent<AssociatedPlayerState>();
                 if (associatedPlayerState != null && associatedPlayerState.playerState != null)

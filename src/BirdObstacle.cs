@@ -142,7 +142,10 @@ public class BirdObstacle : QUARENEXTouchMonoBehaviour<BirdObstacle>
 
             if (this.capturedTimer >= fc.MaxCapturedTimeSeconds)
             {
-                this.captureEffect.Stop();
+                if (this.captureEffect != null)
+                {
+                    this.captureEffect.Stop();
+                }
                 fc.StartVelocity();
                 this.releasedCapture = true;
                 fc.IsCaptured = false;
@@ -156,7 +159,10 @@ public class BirdObstacle : QUARENEXTouchMonoBehaviour<BirdObstacle>
             if (GameController.Instance.IsNullOrEmpty())
                 return;
           
-            this.captureEffect.Stop();
+            if (this.captureEffect != null)
+            {
+                this.captureEffect.Stop();
+            }
             this.capturedTimer = 0;
             this.releasedCapture = false;
             Slider sl = UIInputController.Instance.CaptureSlider;
@@ -353,8 +359,11 @@ public class BirdObstacle : QUARENEXTouchMonoBehaviour<BirdObstacle>
                     this.bullet.transform.position = this.carryPosition.position;
                     this.bullet.transform.rotation = this.carryPosition.rotation;
 
-                    this.captureEffect.mute = GameSettings.MuteSoundEffects;
-                    this.captureEffect.Play();
+                    if (this.captureEffect != null)
+                    {
+                        this.captureEffect.mute = GameSettings.MuteSoundEffects;
+                        this.captureEffect.Play();
+                    }
                 }
             }
             else

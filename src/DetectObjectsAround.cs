@@ -236,8 +236,8 @@ public static class DetectObjectsAround
 
         if (directions != null && directions.Length > 0)
         {
-            toCheck = toCheck.Where(x => directions.Contains(x.DirectionType)).ToList();
             directionsNotToCheckList = toCheck.Where(x => !directions.Contains(x.DirectionType)).ToList();
+            toCheck = toCheck.Where(x => directions.Contains(x.DirectionType)).ToList();
         }
 
         List<HitInfo> ObjectCloseBy = new List<HitInfo>();
@@ -257,7 +257,7 @@ public static class DetectObjectsAround
         Vector3 adjustment = new Vector3();
         ObjectCloseBy.ForEach(h =>
         {
-            adjustment += h.Direction * ((h.Distance + (distance - h.Distance)) * (-1));
+            adjustment += h.Direction * ((distance - h.Distance) * (-1));
         });
 
         Vector3 direction = transform.position.GetDirection(followPosition);

@@ -136,8 +136,8 @@ public class FoxObstacleController : QUARENEXTouchMonoBehaviour<FoxObstacleContr
 
                 }
 
-                // Fades a little per step toward the target color. At a 0.02 s step it moves 1% of
-                // the way, so color changes lag.
+                // Fades a little per frame toward the target color. At a 1/60 s frame it moves under
+                // 1% of the way, so color changes lag.
                 sliderImage.color = Color.Lerp(sliderImage.color, toColor, Time.deltaTime * .5f);
             }
 
@@ -338,7 +338,7 @@ public class FoxObstacleController : QUARENEXTouchMonoBehaviour<FoxObstacleContr
         });
     }
 
-    protected override void OnFixedUpdate()
+    protected override void OnUpdate()
     {
         // Retries setup if the components or the action table are missing.
         if (animal == null || actions.Count == 0)
@@ -470,7 +470,7 @@ public class FoxObstacleController : QUARENEXTouchMonoBehaviour<FoxObstacleContr
             target = ramdomDropoffs
                     .OrderBy(x => System.Guid.NewGuid())
                     .FirstOrDefault();
-            // Clears the current target. The next fixed step sets the dropoff.
+            // Clears the current target. The next update sets the dropoff.
             ai.SetTarget(null);
         }
     }

@@ -36,7 +36,7 @@ public class MoveTowardsObstacle : MonoBehaviour
             Vector3 move = Vector3.forward * (moveSpeed * _rigidBody.mass);
             _rigidBody.AddRelativeForce(move, foreMode);
         }
-        else if(moveTowards == null || moveTowards.ToString() != "null")
+        else if(moveTowards == null || moveTowards.ToString() == "null")
         {
             if (_rigidBody != null && QUARENEXBaseMonoBehaviour<CannonFireController>.Instance != null)
             {

@@ -50,7 +50,7 @@ public class NavMeshAgentController : MonoBehaviour
 		}
 		agent.SetDestination(target.position);
 
-		if (CameraPositions != null && fireController.CapturedFollowPosition.IsNullOrEmpty() && !fireController.IsCaptured && !fireController.hasChopped)
+		if (CameraPositions != null && fireController != null && fireController.CapturedFollowPosition.IsNullOrEmpty() && !fireController.IsCaptured && !fireController.hasChopped)
 		{
             // Ordering by fresh random Guids picks one spot at random; on an empty list
             // FirstOrDefault yields null, which the next check rejects.
@@ -60,7 +60,7 @@ public class NavMeshAgentController : MonoBehaviour
 				fireController.CapturedFollowPosition = position;
 			}
 		}
-		else if (fireController.CapturedFollowPosition != null && !fireController.IsCaptured && fireController.hasChopped)
+		else if (fireController != null && fireController.CapturedFollowPosition != null && !fireController.IsCaptured && fireController.hasChopped)
 		{
 			// Once chopping has happened, the followed spot is released.
 			fireController.CapturedFollowPosition = null;

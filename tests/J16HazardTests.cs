@@ -72,8 +72,10 @@ public class J16HazardTests : GameTest
         Host.SetTouches();
     }
 
-    [Fact]
-    public void BirdCatchesTheBulletCarriesItAndLetsGoWhenTheTimeIsUp()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void BirdCatchesTheBulletCarriesItAndLetsGoWhenTheTimeIsUp(bool followed)
     {
         var shot = CourseShot(V(0, 20, 0), 0.3f);
         var birdObject = Obj("Bird", V(0, 22, 30), active: false);
@@ -81,8 +83,9 @@ public class J16HazardTests : GameTest
         var bird = birdObject.AddComponent<BirdObstacle>();
         bird.flightPath = birdObject.AddComponent<CameraPathAnimator>();
         bird.carryPosition = Obj("Claws", V(0, 21, 30), birdObject).transform;
-        bird.FollowPosition = Obj("Follow", V(0, 24, 26), birdObject).transform;
-        var captureSound = bird.FollowPosition.gameObject.AddComponent<AudioSource>();
+        var follow = Obj("Follow", V(0, 24, 26), birdObject).transform;
+        bird.FollowPosition = followed ? follow : null;
+        var captureSound = follow.gameObject.AddComponent<AudioSource>();
         birdObject.SetActive(true);
         Host.RunFrames(10);
 
@@ -93,7 +96,7 @@ public class J16HazardTests : GameTest
             Host.RunFrames(1);
         }
         Assert.True(bird.carryBullet && !bird.flightPath.isPlaying && birdObject.transform.position.z < 29f);
-        Assert.True(shot.IsCaptured && shot.CapturedFollowPosition == bird.FollowPosition && captureSound.isPlaying);
+        Assert.True(shot.IsCaptured && shot.CapturedFollowPosition == bird.FollowPosition && captureSound.isPlaying == followed);
         Assert.True(body.isKinematic && body.velocity == Vector3.zero);
 
         Host.RunSeconds(1f);
@@ -144,7 +147,13 @@ public class J16HazardTests : GameTest
         Assert.InRange(System.Math.Abs(root.transform.position.x), 1.5f, 2.5f);
         Near(fox.carryPosition.position, body.transform.position, 0.1f);
 
-        Host.RunSeconds(7.1f);
+        // A key let go on a slow frame, with several fixed steps, takes four seconds off once.
+        Host.SetKey(KeyCode.Space, true);
+        Host.RunFrames(1);
+        Host.SetKey(KeyCode.Space, false);
+        Host.RunFrames(1, 0.05f);
+        Assert.InRange(UIInputController.Instance.CaptureSlider.value, 2.8f, 3f);
+        Host.RunSeconds(3f);
         Assert.False(shot.IsCaptured || body.isKinematic || UIInputController.Instance.CaptureSlider.gameObject.activeSelf);
         Assert.Null(fox.target);
         Host.RunSeconds(4f);
@@ -297,6 +306,8 @@ public class J16HazardTests : GameTest
         Assert.True(bullet.transform.parent == deck.transform && player.MoveToParent == deck.transform);
         Host.Collide(bullet, log, Vector3.zero, Vector3.up, Vector3.up);
         Assert.True(bullet.transform.parent == log.transform && player.MoveToParent == log.transform);
+        Host.Collide(bullet, log, Vector3.zero, Vector3.up, Vector3.up);
+        Assert.True(bullet.transform.parent == log.transform && player.MoveToParent == log.transform);
         Host.Collide(bullet, Solid("Ground", tag: "terrain"), Vector3.zero, Vector3.up, Vector3.up);
         Assert.True(bullet.transform.parent == null && player.MoveToParent == null);
     }
@@ -333,6 +344,21 @@ public class J16HazardTests : GameTest
         Assert.Null(dog.target);
         Assert.InRange(dog.transform.position.z, 3.3f, 3.6f);
         Assert.Null(shot.CapturedFollowPosition);
+    }
+
+    [Fact]
+    public void ChaserRunsAfterThePlayerWithNoShotInTheScene()
+    {
+        Obj("GameController");
+        var zone = Solid("Zone");
+        var cat = Chaser(zone, "Player");
+        var cannon = Solid("Cannon", V(0, 0, 10), "Player");
+        Host.RunFrames(1);
+
+        Host.Trigger(zone, cannon);
+        Host.RunSeconds(1f);
+        Assert.Same(cannon.transform, cat.target);
+        Assert.InRange(cat.transform.position.z, 3.4f, 3.6f);
     }
 
     private static int Splat(CollisionSplatController splats, GameObject other, float speed)

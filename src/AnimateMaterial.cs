@@ -55,9 +55,9 @@ public class AnimateMaterial : MonoBehaviour
         {
             value = this.offsetMin;
         }
-        else if (direction < 0 && value > this.offsetMax)
+        else if (direction < 0 && value < this.offsetMax)
         {
-            value = this.offsetMax;
+            value = this.offsetMin;
         }
         if (offsetOn == OffsetOn.X)
         {

@@ -40,7 +40,7 @@ public static class Extensions
     {
         var component = item.GetComponent<T>();
         var next = item.transform.parent;
-        while (component == null)
+        while (component.IsNullOrEmpty())
         {
             if (next == null)
             {
@@ -73,7 +73,7 @@ public static class Extensions
     {
         var component = item.GetComponent<T>();
         var next = item.transform.parent;
-        while (component == null)
+        while (component.IsNullOrEmpty())
         {
             if (next == null)
             {
@@ -206,7 +206,7 @@ public static class Extensions
         List<UnityEngine.Object> objects = new List<UnityEngine.Object>();
         foreach (Transform child in parent.transform)
         {
-            if (child.GetType()==typeof(T))
+            if (child.GetComponents<Component>().Any(c => c.GetType()==typeof(T)))
             {
                 objects.Add(child.gameObject.transform);
             }
@@ -315,12 +315,12 @@ public static class Extensions
         var objectHit = to;
         Vector3 v3_difference = objectHit - from;
         float float_distance = v3_difference.magnitude;
-        Vector3 v3_direction = v3_difference / float_distance;
+        Vector3 v3_direction = float_distance > 0f ? v3_difference / float_distance : Vector3.zero;
         return v3_direction;
     }
 
     public static float deltaTimeScaled()
     {
-        return Time.deltaTime * Time.timeScale;
+        return Time.deltaTime;
     }
 }

@@ -8,6 +8,7 @@ using GoogleMobileAds.Api;
 /// </summary>
 public class InterstitialAdController : MonoBehaviour {
 	InterstitialAd interstitialAd;
+	bool loadFailed;
 
 	public static InterstitialAdController Instance { get; set; }
 
@@ -32,6 +33,8 @@ public class InterstitialAdController : MonoBehaviour {
 		string interstitialId = AdResources.InterstitialAd.Andriod;
 		AdRequest request = new AdRequest.Builder().Build();
 		interstitialAd = new InterstitialAd(interstitialId);
+		loadFailed = false;
+		interstitialAd.OnAdFailedToLoad += (sender, args) => loadFailed = true;
 		interstitialAd.LoadAd(request);
 	}
 
@@ -44,16 +47,23 @@ public class InterstitialAdController : MonoBehaviour {
 		}
 		else
 		{
-			if(interstitialAd == null)
+			// An ad whose load failed (no network, no fill) is requested again.
+			if(interstitialAd == null || loadFailed)
 			{
 				requestAd ();
 			}
 
-			// Polls every half second until the ad has loaded. If ads are off, requestAd leaves
-			// interstitialAd null.
-			while (!interstitialAd.IsLoaded())
+			// Polls every half second until the ad has loaded or its load has failed. If ads are
+			// off, requestAd leaves interstitialAd null.
+			while (!interstitialAd.IsLoaded() && !loadFailed)
 			{
 				yield return new WaitForSeconds(.5f);
+			}
+
+			// A failed load shows nothing; the next showAd requests again.
+			if (loadFailed)
+			{
+				yield break;
 			}
 
 			interstitialAd.Show();

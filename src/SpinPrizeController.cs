@@ -14,10 +14,9 @@ public class SpinPrizeController : QUARENEXTouchMonoBehaviour<SpinPrizeControlle
     public List<SlotSpinItem> prizes = new List<SlotSpinItem>();
     public bool reset;
     /// <summary>
-    /// The reel stop angles, 45 degrees apart. 0 and 360 are the same face, so that face is twice
-    /// as likely to be chosen.
+    /// The reel stop angles, 45 degrees apart, one for each face.
     /// </summary>
-    private float[] values = new float[9] { 0, 45, 90, 135, 180, 225, 270, 315, 360 };
+    private float[] values = new float[8] { 0, 45, 90, 135, 180, 225, 270, 315 };
 
     // Use this for initialization
     void Start()

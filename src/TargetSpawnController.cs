@@ -203,14 +203,14 @@ public class TargetSpawnController : QUARENEXBaseMonoBehaviour<TargetSpawnContro
         if (this.elaspedTimeDifficulty > this.difficultySpeed)
         {
             this.elaspedTimeDifficulty = 0;
-            // With the defaults, minRate 1 becomes 0.02 and is set back to 1, maxRate 5 becomes
-            // 0.1 and is held at 2; speeds grow 2% each time.
-            minRate = minRate * 0.02f;
-            maxRate = maxRate * 0.02f;
+            // Rates shrink 2% each time, minRate down to 0.8 and maxRate down to 2; speeds grow
+            // 2% each time.
+            minRate = minRate * 0.98f;
+            maxRate = maxRate * 0.98f;
 
             if (minRate < 0.8f)
             {
-                minRate = 1f;
+                minRate = 0.8f;
             }
 
             if (maxRate < 2f)

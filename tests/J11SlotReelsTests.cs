@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -179,5 +180,17 @@ public class J11SlotReelsTests : GameTest
         // With ads removed no ad is even requested.
         var requested = typeof(InterstitialAdController).GetField("interstitialAd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ads);
         Assert.Equal(showAds == 0, requested != null);
+    }
+
+    [Fact]
+    public void FailedInterstitialLoadEndsTheShowAndTheNextShowLoadsAgain()
+    {
+        InterstitialAd.FailLoads = true;
+        var ads = new GameObject("Interstitial").AddComponent<InterstitialAdController>();
+        Host.RunFrames(1);
+        Assert.False(ads.showAd().MoveNext());
+        InterstitialAd.FailLoads = false;
+        Assert.False(ads.showAd().MoveNext());
+        Assert.Single(Host.Log, l => l.StartsWith("Ad shown: interstitial"));
     }
 }

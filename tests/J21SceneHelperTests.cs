@@ -83,16 +83,16 @@ public class J21SceneHelperTests : GameTest
         body.PlayAnimation();
         Host.RunFrames(29);
 
-        // Time.deltaTime is already scaled; Extensions.deltaTimeScaled scales it once more.
-        float seconds = 0.5f * timeScale, doubled = seconds * timeScale;
-        Near(90 * doubled, spinner.transform.rotation.eulerAngles.z);
-        Near(-90 * doubled, flipper.transform.rotation.eulerAngles.normalizeRotationVector().x);
-        float path = 30 * doubled;
+        // Time.deltaTime is already scaled, so Extensions.deltaTimeScaled does not scale it again.
+        float seconds = 0.5f * timeScale;
+        Near(90 * seconds, spinner.transform.rotation.eulerAngles.z);
+        Near(-90 * seconds, flipper.transform.rotation.eulerAngles.normalizeRotationVector().x);
+        float path = 30 * seconds;
         Near(path <= 10 ? new Vector3(path, 0, 0) : new Vector3(10, path - 10, 0), mover.transform.position);
         Near(5 * path, mover.transform.rotation.eulerAngles.z, 0.05f);
         Near(mover.transform.position, follower.transform.position);
         Near(mover.transform.rotation.eulerAngles.z, follower.transform.rotation.eulerAngles.z);
-        float angle = 90 * doubled * ((float)Math.PI / 180f);
+        float angle = 90 * seconds * ((float)Math.PI / 180f);
         Near(new Vector3(5 * (float)Math.Cos(angle), 0, -5 * (float)Math.Sin(angle)), orbiter.transform.position);
         Near(seconds, image.color.r);
         Near(seconds, text.color.g);
@@ -393,6 +393,7 @@ public class J21SceneHelperTests : GameTest
         Assert.Equal(new[] { pinFlag, flag }, course.getAllChildComponents<Text>().Select(t => t.gameObject));
         // The type must match exactly: the RectTransform label is left out.
         Assert.Equal(new[] { green, pinFlag, flag, cloth }, course.getAllChildrenByType<Transform>().Select(t => ((Transform)t).gameObject));
+        Assert.Equal(new[] { pinFlag, flag }, course.getAllChildrenByType<Text>().Select(t => ((Transform)t).gameObject));
         Assert.Same(root, cloth.GetParent());
         Assert.Same(flag.GetComponent<Text>(), cloth.GetComponentAssociated<Text>());
 

@@ -1,4 +1,4 @@
-// Stand-in for the mobile ads plugin's API (GoogleMobileAds.Api): no network; every load succeeds at once and a shown rewarded video runs its events in order.
+// Stand-in for the mobile ads plugin's API (GoogleMobileAds.Api): no network; every load succeeds at once (unless the host makes interstitial loads fail) and a shown rewarded video runs its events in order.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -65,19 +65,34 @@ namespace GoogleMobileAds.Api
         private readonly string adUnitId;
         private bool loaded;
 
+        static InterstitialAd()
+        {
+            UnityEngine.Host.OnReset += () => FailLoads = false;
+        }
+
         public InterstitialAd(string adUnitId)
         {
             this.adUnitId = adUnitId;
         }
+
+        // Host call, for tests only: while true, every load fails as with no network or no fill.
+        public static bool FailLoads { get; set; }
+
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
         public bool IsLoaded()
         {
             return loaded;
         }
 
+        // Loads at once, or fails at once and raises OnAdFailedToLoad within the call.
         public void LoadAd(AdRequest request)
         {
-            loaded = true;
+            loaded = !FailLoads;
+            if (FailLoads)
+            {
+                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
+            }
         }
 
         // A loaded ad is shown once and then unloaded.

@@ -129,8 +129,8 @@ public class GameMusicController : QUARENEXBaseMonoBehaviour<GameMusicController
         _mainAudioSource.Play();
 
         // Collected once here, so sources added later (birds, shot, wind) are not part of this
-        // array.
-        _audioLicks = GetComponentsInChildren<AudioSource>();
+        // array. The main source on this object is left out.
+        _audioLicks = GetComponentsInChildren<AudioSource>().Where(a => a != _mainAudioSource).ToArray();
 
         // Fade in
         FadeIn();
@@ -261,6 +261,7 @@ public class GameMusicController : QUARENEXBaseMonoBehaviour<GameMusicController
             _shotAudioSource.clip = shotAudio;
             _shotAudioSource.volume = shotAudioVolume;
             _shotAudioSource.loop = true;
+            _shotAudioSource.mute = GameSettings.MuteSoundEffects;
             _shotAudioSource.Play();
         }
 

@@ -24,6 +24,12 @@ public class RewardAdController : QUARENEXBaseMonoBehaviour<RewardAdController> 
 	float? notLoadedElaspedTime;
 	float? hasClosedElaspedTime;
 
+	/// <summary>
+	/// Set by the reward callback, which the ad SDK may raise off the main thread; FixedUpdate
+	/// applies the mulligan.
+	/// </summary>
+	volatile bool mulliganRewarded;
+
 	// Use this for initialization
 	void Start () {
 		rewardBasedVideoAd = RewardBasedVideoAd.Create;
@@ -41,6 +47,12 @@ public class RewardAdController : QUARENEXBaseMonoBehaviour<RewardAdController> 
 	}
 
 	void FixedUpdate () {
+		if (mulliganRewarded)
+		{
+			mulliganRewarded = false;
+			AwardMulligan();
+		}
+
 		bool currentAvailable = false;
 
 		if (GameController.Instance.GetCurrentCannonPlayer() != null)
@@ -280,7 +292,7 @@ public class RewardAdController : QUARENEXBaseMonoBehaviour<RewardAdController> 
 
 	public void HandleOnAdRewarded(object sender, Reward args)
     {
-        AwardMulligan();
+        mulliganRewarded = true;
 		IsRunning = false;
 		hasClosedElaspedTime = 0;
 

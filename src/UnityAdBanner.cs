@@ -30,6 +30,19 @@ public class UnityAdBanner : MonoBehaviour {
 		rewardBasedVideoAd.OnAdStarted += HandleOnAdStarted;
 	}
 
+    // The shared ad instance outlives this component, so its handlers are removed here.
+    void OnDestroy()
+    {
+        if (rewardBasedVideoAd == null) return;
+        rewardBasedVideoAd.OnAdClosed -= HandleOnAdClosed;
+        rewardBasedVideoAd.OnAdFailedToLoad -= HandleOnAdFailedToLoad;
+        rewardBasedVideoAd.OnAdLeavingApplication -= HandleOnAdLeavingApplication;
+        rewardBasedVideoAd.OnAdLoaded -= HandleOnAdLoaded;
+        rewardBasedVideoAd.OnAdOpening -= HandleOnAdOpening;
+        rewardBasedVideoAd.OnAdRewarded -= HandleOnAdRewarded;
+        rewardBasedVideoAd.OnAdStarted -= HandleOnAdStarted;
+    }
+
     private void showBannerAd()
     {
         // This string is not a real ad unit id.

@@ -93,6 +93,7 @@ public class J13RewardedAdTests : GameTest
         Assert.True(ads.rewardAdButton.activeSelf);
 
         ads.OnRewardAdButtonClick();
+        Host.RunFrames(2);
         Assert.Equal(1, player.Stroke);
         Assert.Equal("1", GameController.Instance.textController.strokeText.text);
         Assert.True(Vector3.Distance(snapshot, player.transform.position) < 0.01f);

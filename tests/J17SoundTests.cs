@@ -139,6 +139,21 @@ public class J17SoundTests : GameTest
     }
 
     [Fact]
+    public void MutedEffectsSilenceTheShotLoopAndALickLeavesTheMusicAlone()
+    {
+        var music = Course();
+        Host.RunFrames(1);
+        GameSettings.preferences.soundEffects = false;
+        music.FadeOut();
+        Host.RunFrames(2);
+        Assert.True(Source(music, music.shotAudio).mute);
+        var main = Source(music, music.mainAudio);
+        Assert.False(main.isPlaying);
+        music.PlayLick();
+        Assert.False(main.isPlaying);
+    }
+
+    [Fact]
     public void EffectVolumeFollowsDistanceToTheCamera()
     {
         Course();

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class J05FinishCourseTests : GameTest
+public class FinishCourseTests : GameTest
 {
     private readonly List<string> loaded = new List<string>();
 
@@ -56,8 +56,8 @@ public class J05FinishCourseTests : GameTest
         card.tourId = 1;
         card.courseId = 2;
         var selected = card.gameObject.AddComponent<SelectedCourseItem>();
-        J03TourSelectionTests.FillFields(card);
-        J03TourSelectionTests.FillFields(selected);
+        TourSelectionTests.FillFields(card);
+        TourSelectionTests.FillFields(selected);
         selected.setCourseItem(card);
         return selected.timeValueText.text;
     }

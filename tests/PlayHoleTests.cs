@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class J04PlayHoleTests : GameTest
+public class PlayHoleTests : GameTest
 {
     // The Course scene with its hole in place and the hole intro tapped away.
     private static GameController StartHole()

@@ -5,7 +5,7 @@ using Servers;
 using UnityEngine;
 using Xunit;
 
-public class J18OnlineLoggingTests : GameTest
+public class OnlineLoggingTests : GameTest
 {
     // The scene's network object and test controller, with the socket client pointed at the stand-in.
     private static SocketClientController Scene(SocketServer server, out TestController tester)

@@ -4,11 +4,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class J08AchievementTests : GameTest
+public class AchievementTests : GameTest
 {
     private static GameObject Child(GameObject parent, string name)
     {
-        return J07ChooseBulletTests.Child(parent, name);
+        return ChooseBulletTests.Child(parent, name);
     }
 
     // The AwardAchievement scene as its file holds it.
@@ -103,7 +103,7 @@ public class J08AchievementTests : GameTest
         Host.RunFrames(2);
 
         var tree = game.GetHole().GetComponentsInChildren<OnHoleAward>()[0];
-        var bullet = J13RewardedAdTests.Shoot();
+        var bullet = RewardedAdTests.Shoot();
         Host.Collide(bullet, tree.gameObject, tree.transform.position, Vector3.up, Vector3.forward * 20f);
         var queued = HoleController.Instance.AchievementsToRun.ToList();
         Assert.Equal(new[] { "tree", "tree2" }, queued.Select(x => x.achievementID));

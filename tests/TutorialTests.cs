@@ -4,7 +4,7 @@ using Xunit;
 using Step = TutorialController.TutorialStep;
 using CameraMode = MainCameraController.CameraMode;
 
-public class J15TutorialTests : GameTest
+public class TutorialTests : GameTest
 {
     // The OnScreenTutorial scene as its file would hold it: the controller and its instructions.
     private static void RegisterOnScreenTutorial()

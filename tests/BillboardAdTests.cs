@@ -5,7 +5,7 @@ using Servers;
 using UnityEngine;
 using Xunit;
 
-public class J20BillboardAdTests : GameTest
+public class BillboardAdTests : GameTest
 {
     // A 2x3 red PNG.
     private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAADCAIAAAA2iEnWAAAAEElEQVR42mP4z8AARAwoFABE0AX7TM5xDwAAAABJRU5ErkJggg==");
@@ -13,7 +13,7 @@ public class J20BillboardAdTests : GameTest
     private readonly Texture2D original = new Texture2D(8, 8, TextureFormat.DXT1, false);
     private readonly Texture2D loading = new Texture2D(1, 1, TextureFormat.DXT1, false);
 
-    public J20BillboardAdTests()
+    public BillboardAdTests()
     {
         // Inside the prefs folder, which GameTest deletes.
         folder = Directory.CreateDirectory(Path.Combine(PrefsFolder, "ads")).FullName;

@@ -7,11 +7,11 @@ using UnityEngine.UI;
 using Xunit;
 
 // Each scene is built as its file would be: fields set under an inactive root, then the root activated.
-public class J21SceneHelperTests : GameTest
+public class SceneHelperTests : GameTest
 {
     private readonly GameObject root;
 
-    public J21SceneHelperTests()
+    public SceneHelperTests()
     {
         root = new GameObject("Scene");
         root.SetActive(false);

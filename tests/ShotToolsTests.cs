@@ -5,9 +5,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J22: the shot-testing tools a designer drops into a test scene.
+/// The shot-testing tools a designer drops into a test scene.
 /// </summary>
-public class J22ShotToolsTests : GameTest
+public class ShotToolsTests : GameTest
 {
     private static GameObject Prefab(string name)
     {

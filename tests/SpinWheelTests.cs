@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class J10SpinWheelTests : GameTest
+public class SpinWheelTests : GameTest
 {
     private readonly List<string> loaded = new List<string>();
     private SpinnerController wheel;

@@ -6,11 +6,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class J13RewardedAdTests : GameTest
+public class RewardedAdTests : GameTest
 {
     private static readonly FieldInfo lastRequests = typeof(AdController).GetField("_lastValidRequests", BindingFlags.NonPublic | BindingFlags.Static);
 
-    public J13RewardedAdTests()
+    public RewardedAdTests()
     {
         // The throttle keeps its request times for the life of the process: a new run starts without them.
         lastRequests.SetValue(null, null);
@@ -45,12 +45,12 @@ public class J13RewardedAdTests : GameTest
             var root = new GameObject("RewardAd");
             root.SetActive(false);
             var ads = root.AddComponent<RewardAdController>();
-            ads.rewardAdButton = J07ChooseBulletTests.Child(root, "MulliganButton");
-            ads.rewaredText = J07ChooseBulletTests.Child(root, "Rewarded").AddComponent<Text>();
-            ads.errorText = J07ChooseBulletTests.Child(root, "Error").AddComponent<Text>();
+            ads.rewardAdButton = ChooseBulletTests.Child(root, "MulliganButton");
+            ads.rewaredText = ChooseBulletTests.Child(root, "Rewarded").AddComponent<Text>();
+            ads.errorText = ChooseBulletTests.Child(root, "Error").AddComponent<Text>();
             root.SetActive(true);
         });
-        J07ChooseBulletTests.RegisterPicker(true);
+        ChooseBulletTests.RegisterPicker(true);
         Host.RegisterScene("FakeAdScene", () => new GameObject("FakeAd").AddComponent<FakeAdSceneController>());
         Host.LoadFirstScene("Course");
         Host.RunFrames(2);
@@ -73,7 +73,7 @@ public class J13RewardedAdTests : GameTest
     private static void AssertBombEquippedAndPickerClosed()
     {
         Host.RunFrames(2);
-        J07ChooseBulletTests.AssertPickerClosedWithControlsBack();
+        ChooseBulletTests.AssertPickerClosedWithControlsBack();
         Assert.Equal(1, Bombs());
         Assert.Equal("Bomb", GameController.Instance.bulletPrefabs[GameController.Instance.CurrentBullet - 1].Title);
     }

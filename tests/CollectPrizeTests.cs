@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class J09CollectPrizeTests : GameTest
+public class CollectPrizeTests : GameTest
 {
     private const string NoConnection = "Unable to connect to the server, please check for internet connection.";
     private const string BadReply = "Unable to verify the date and time of the remote device.";
@@ -19,7 +19,7 @@ public class J09CollectPrizeTests : GameTest
     private List<CannonSkinData> skins;
     private CollectPrizeController prize;
 
-    public J09CollectPrizeTests()
+    public CollectPrizeTests()
     {
         // GameTest's re-run of GameSettings' type initializer is a no-op on .NET, so what these
         // tests touch starts afresh here. A first read loads the saved values (a value set before

@@ -5,11 +5,11 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-public class J14PurchaseTests : GameTest
+public class PurchaseTests : GameTest
 {
     private const string RestoreSucceeded = "In App Purchases have been successfully restored!";
 
-    public J14PurchaseTests()
+    public PurchaseTests()
     {
         FreshProcessStatics();
     }

@@ -2,9 +2,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class J06CameraTests : GameTest
+public class CameraTests : GameTest
 {
-    public J06CameraTests()
+    public CameraTests()
     {
         CourseScene.Register();
         Host.LoadFirstScene("Course");

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class J07ChooseBulletTests : GameTest
+public class ChooseBulletTests : GameTest
 {
     internal static GameObject Child(GameObject parent, string name)
     {

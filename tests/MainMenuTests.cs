@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class J01MainMenuTests : GameTest
+public class MainMenuTests : GameTest
 {
     private readonly List<string> loaded = new List<string>();
 

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class J11SlotReelsTests : GameTest
+public class SlotReelsTests : GameTest
 {
     private SpinPrizeController reels;
 

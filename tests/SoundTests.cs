@@ -4,10 +4,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J17: the course music fading around a shot, mutes following the settings and ads, and
+/// The course music fading around a shot, mutes following the settings and ads, and
 /// effects whose volume follows their distance to the camera.
 /// </summary>
-public class J17SoundTests : GameTest
+public class SoundTests : GameTest
 {
     private static GameMusicController Course()
     {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class J03TourSelectionTests : GameTest
+public class TourSelectionTests : GameTest
 {
     private readonly List<string> loaded = new List<string>();
     private SelectTour carousel;

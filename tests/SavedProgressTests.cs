@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class J02SavedProgressTests : GameTest
+public class SavedProgressTests : GameTest
 {
     private static readonly DateTime PrizeOn = new DateTime(2031, 5, 6, 7, 8, 9);
     private static readonly DateTime SpinOn = new DateTime(2032, 1, 2, 3, 4, 5);

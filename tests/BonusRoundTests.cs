@@ -4,13 +4,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class J12BonusRoundTests : GameTest
+public class BonusRoundTests : GameTest
 {
     private TargetSpawnController spawner;
     private BonusPlayFireController fire;
     private BonusPlayCannonController cannon;
 
-    public J12BonusRoundTests()
+    public BonusRoundTests()
     {
         StartGameScene.Register();
         Host.RegisterScene("BonusRound", BuildRound);

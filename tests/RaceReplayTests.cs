@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class J19RaceReplayTests : GameTest
+public class RaceReplayTests : GameTest
 {
     // A race ("vs": four players) on the first course's given hole. The replay reads a spin move
     // only while the fire move's launch is still waiting, so the cannons wait before they fire.

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-public class J16HazardTests : GameTest
+public class HazardTests : GameTest
 {
     private static GameObject Obj(string name, Vector3 position = default(Vector3), GameObject parent = null, string tag = null, bool active = true)
     {

@@ -121,9 +121,9 @@ public class SocketClientController : MonoBehaviour
         var methods = new Dictionary<string, Action<object>>();
 
         // The ping reply is the only place _isConnected becomes true.
-        methods.Add("game.ping", (_) => { var foo = _; _isConnected = true; WriteMessage($"Game.Ping: {foo}"); });
-        methods.Add("game.logplayerdata", (_) => { var foo = _; WriteMessage($"Game.LogPlayerData: {foo}"); });
-        methods.Add("server.message", (_) => { var foo = _.ToJsonString(); WriteMessage($"Message: {foo}"); });
+        methods.Add("game.ping", (payload) => { _isConnected = true; WriteMessage($"Game.Ping: {payload}"); });
+        methods.Add("game.logplayerdata", (payload) => { WriteMessage($"Game.LogPlayerData: {payload}"); });
+        methods.Add("server.message", (payload) => { WriteMessage($"Message: {payload.ToJsonString()}"); });
 
         // Unknown service and method pairs are ignored.
         if (methods.ContainsKey(method))

@@ -40,13 +40,11 @@ public class SoundEffectLOD : MonoBehaviour
     IEnumerator onUpdate() {
         yield return 0;
 
-        Transform cameraWorldTransform = null;
-        Transform transform = null;
-        cameraWorldTransform = Camera.main != null ? Camera.main.transform : null;
-        transform = transformOverride != null && transformOverride.ToString() != "null" ? transformOverride : this.transform; 
+        Transform cameraWorldTransform = Camera.main != null ? Camera.main.transform : null;
+        Transform soundTransform = transformOverride != null && transformOverride.ToString() != "null" ? transformOverride : this.transform; 
         
         if (cameraWorldTransform != null) {
-            float distance = Vector3.Distance(transform.position, cameraWorldTransform.position);
+            float distance = Vector3.Distance(soundTransform.position, cameraWorldTransform.position);
             // Clamping keeps lerpValue at or below 1 for objects closer than minDistance.
             if (distance < minDistance)
             {
@@ -69,9 +67,7 @@ public class SoundEffectLOD : MonoBehaviour
                 var lerpValue = (maxDistance - distance) / (maxDistance - minDistance);
                 var lerpVolume = (maxVolume - minVolume) * lerpValue + minVolume;
 
-                var newVolume = lerpVolume;
-
-                _audio.volume = newVolume;
+                _audio.volume = lerpVolume;
 
                 // Pitch falls with distance and scales with timeScale, reaching 0 at maxDistance
                 // or while the game is paused.

@@ -171,7 +171,7 @@ public class SpinnerController : QUARENEXTouchMonoBehaviour<SpinnerController>
                 rigidBody.angularVelocity = 0f;
                 // The wheel is stopped before the prize is shown; ShowPrize ignores any repeat
                 // calls while a win is pending.
-                QUARENEXBaseMonoBehaviour<SpinWinController>.Instance.ShowPrize(firstItem);
+                SpinWinController.Instance.ShowPrize(firstItem);
             }
         }
     }
@@ -201,18 +201,18 @@ public class SpinnerController : QUARENEXTouchMonoBehaviour<SpinnerController>
         var angle = Mathf.Atan2(this.movement.y, this.movement.x) * Mathf.Rad2Deg;
         var multiplier = -1f;
 
-        var positions = firstTouch.GetPositions().Select(x => x).ToList();
+        var positions = firstTouch.GetPositions().ToList();
         positions.Reverse();
         positions = positions.Take(5).ToList();
-        var direction2 = (positions.FirstOrDefault() - positions.LastOrDefault()).normalized;
+        var flickDirection = (positions.FirstOrDefault() - positions.LastOrDefault()).normalized;
 
         // Right-and-not-up, or left-and-up, gives positive torque; every other direction spins the
         // wheel the opposite way.
-        if (direction2.x > 0 && !(direction2.y > 0))
+        if (flickDirection.x > 0 && !(flickDirection.y > 0))
         {
             multiplier = 1f;
         }
-        else if (!(direction2.x > 0) && direction2.y > 0)
+        else if (!(flickDirection.x > 0) && flickDirection.y > 0)
         {
             multiplier = 1f;
         }

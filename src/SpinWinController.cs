@@ -108,8 +108,8 @@ public class SpinWinController : QUARENEXBaseMonoBehaviour<SpinWinController>
 
                  // Copies the first zero-quantity item onto the free-spin slot so it cannot be won
                  // again. This throws if there is no such item or no free-spin slot.
-                 var winItem = QUARENEXBaseMonoBehaviour<SpinnerController>.Instance.children.FirstOrDefault(x => x.Quantity == 0f);
-                 var freeSpin = QUARENEXBaseMonoBehaviour<SpinnerController>.Instance.children.OfType<SlotSpinItemFreeSpin>().FirstOrDefault();
+                 var winItem = SpinnerController.Instance.children.FirstOrDefault(x => x.Quantity == 0f);
+                 var freeSpin = SpinnerController.Instance.children.OfType<SlotSpinItemFreeSpin>().FirstOrDefault();
 
                  freeSpin.image.sprite = winItem.image.sprite;
                  freeSpin.Title = winItem.Title;
@@ -118,12 +118,12 @@ public class SpinWinController : QUARENEXBaseMonoBehaviour<SpinWinController>
 
                  // Doubles bullet and mystery quantities for the next spin, so a second free spin
                  // doubles them again: 5 becomes 10, then 20.
-                 QUARENEXBaseMonoBehaviour<SpinnerController>.Instance.children.OfType<SlotSpinItemBullet>().ToList().ForEach(x =>
+                 SpinnerController.Instance.children.OfType<SlotSpinItemBullet>().ToList().ForEach(x =>
                  {
                      x.Quantity *= 2;
                  });
 
-                 QUARENEXBaseMonoBehaviour<SpinnerController>.Instance.children.OfType<SlotSpinItemMistery>().ToList().ForEach(x =>
+                 SpinnerController.Instance.children.OfType<SlotSpinItemMistery>().ToList().ForEach(x =>
                  {
                      x.Quantity *= 2;
                  });
@@ -149,7 +149,7 @@ public class SpinWinController : QUARENEXBaseMonoBehaviour<SpinWinController>
 
                   // Every bullet type on the wheel receives the mystery item's Quantity, not its
                   // own.
-                  QUARENEXBaseMonoBehaviour<SpinnerController>.Instance.children.OfType<SlotSpinItemBullet>().ToList().ForEach(x =>
+                  SpinnerController.Instance.children.OfType<SlotSpinItemBullet>().ToList().ForEach(x =>
                     {
                         var inventoryItem = GameSettings.preferences.bulletInventory.Items.FirstOrDefault(y => y.Id == x.bulletData.ID);
 
@@ -178,15 +178,13 @@ public class SpinWinController : QUARENEXBaseMonoBehaviour<SpinWinController>
 
         this._functions.Add(typeof(SlotSpinItem), (data) =>
                 {
-                    var itemData = (SlotSpinItem)data;
-
                     this.xText.gameObject.SetActive(false);
                     this.xMultiplierText.gameObject.SetActive(false);
                     this.titleText.gameObject.SetActive(true);
                     this.prizeImage.gameObject.SetActive(true);
 
-                    this.titleText.text = itemData.Title;
-                    this.prizeImage.sprite = itemData.image.sprite;
+                    this.titleText.text = data.Title;
+                    this.prizeImage.sprite = data.image.sprite;
                 this.completeSpin = () =>
                 {
                     this.EndScene();
@@ -198,15 +196,15 @@ public class SpinWinController : QUARENEXBaseMonoBehaviour<SpinWinController>
     // Use this for initialization
     void Start()
     {
-        if (QUARENEXBaseMonoBehaviour<StartGameController>.Instance != null)
+        if (StartGameController.Instance != null)
         {
-            QUARENEXBaseMonoBehaviour<StartGameController>.Instance.loadingPanel.SetActive(false);
-            QUARENEXBaseMonoBehaviour<StartGameController>.Instance.MenuObjects.SetActive(false);
+            StartGameController.Instance.loadingPanel.SetActive(false);
+            StartGameController.Instance.MenuObjects.SetActive(false);
         }
 
         if (GameController.Instance != null)
         {
-            QUARENEXBaseMonoBehaviour<MainCameraController>.Instance.DisableCamera(true);
+            MainCameraController.Instance.DisableCamera(true);
             GameController.Instance.GetCannonPlayerState().gameObject.SetActive(false);
             GameController.Instance.ControlsContainer.transform.parent.gameObject.SetActive(false);
         }
@@ -221,7 +219,7 @@ public class SpinWinController : QUARENEXBaseMonoBehaviour<SpinWinController>
     {
         // With neither game nor start menu loaded, the wheel is reset in place instead of leaving
         // the scene.
-        if (GameController.Instance == null && QUARENEXBaseMonoBehaviour<StartGameController>.Instance == null)
+        if (GameController.Instance == null && StartGameController.Instance == null)
         {
             this.ResetSpin();
             return;
@@ -279,7 +277,7 @@ public class SpinWinController : QUARENEXBaseMonoBehaviour<SpinWinController>
         this.TouchCaption.SetActive(false);
         GameSettings.isDialogOpen = true;
         // Clearing isSpinning lets touches flick the wheel again.
-        QUARENEXBaseMonoBehaviour<SpinnerController>.Instance.isSpinning = false;
+        SpinnerController.Instance.isSpinning = false;
         this.hasWin = false;
     }
 
@@ -330,28 +328,28 @@ public class SpinWinController : QUARENEXBaseMonoBehaviour<SpinWinController>
             return;
         }
 
-        Action<SlotSpinItem> sc = (data) =>
+        Action<SlotSpinItem> handler = (data) =>
         {
         };
 
-        var t = item.GetType();
+        var itemType = item.GetType();
 
         // Quantities below 1 are treated as a plain item, whatever the subclass.
         if (item.Quantity < 1f)
         {
-            t = typeof(SlotSpinItem);
+            itemType = typeof(SlotSpinItem);
         }
 
         // A type with no handler, such as an unlisted subclass, closes the panel and leaves hasWin
         // false.
-        if (!this._functions.TryGetValue(t, out sc))
+        if (!this._functions.TryGetValue(itemType, out handler))
         {
             this.container.SetActive(false);
             return;
         }
 
         this.hasWin = true;
-        this._action = sc;
+        this._action = handler;
         this._item = item;
         this.container.SetActive(false);
         this.TouchCaption.SetActive(false);

@@ -21,14 +21,14 @@ public class SpinPrizeController : QUARENEXTouchMonoBehaviour<SpinPrizeControlle
     // Use this for initialization
     void Start()
     {
-        if (QUARENEXBaseMonoBehaviour<StartGameController>.Instance != null)
+        if (StartGameController.Instance != null)
         {
-            QUARENEXBaseMonoBehaviour<StartGameController>.Instance.MenuObjects.SetActive(false);
+            StartGameController.Instance.MenuObjects.SetActive(false);
         }
 
         if (GameController.Instance != null)
         {
-            QUARENEXBaseMonoBehaviour<MainCameraController>.Instance.DisableCamera(true);
+            MainCameraController.Instance.DisableCamera(true);
             GameController.Instance.GetCannonPlayerState().gameObject.SetActive(false);
             GameController.Instance.ControlsContainer.transform.parent.gameObject.SetActive(false);
         }
@@ -68,12 +68,10 @@ public class SpinPrizeController : QUARENEXTouchMonoBehaviour<SpinPrizeControlle
 
             if (this.currentElapsedTime >= this.elaspedTimes[this.currentIndex])
             {
-                var x = this.wheels[this.currentIndex].transform.localRotation.eulerAngles.x;
-                // The current angle is discarded and a random stop angle is picked by shuffling
-                // with new GUIDs.
-                x = this.values.OrderBy(f => Guid.NewGuid()).FirstOrDefault();
+                // A random stop angle is picked by shuffling with new GUIDs.
+                var stopAngle = this.values.OrderBy(f => Guid.NewGuid()).FirstOrDefault();
                 this.wheels[this.currentIndex].Enabled = false;
-                this.wheels[this.currentIndex].transform.localRotation = Quaternion.Euler(x, 0f, 0f);
+                this.wheels[this.currentIndex].transform.localRotation = Quaternion.Euler(stopAngle, 0f, 0f);
                 this.currentElapsedTime = 0;
                 this.currentIndex++;
             }
@@ -123,13 +121,13 @@ public class SpinPrizeController : QUARENEXTouchMonoBehaviour<SpinPrizeControlle
         if (GameController.Instance != null)
         {
             GameController.Instance.ControlsContainer.transform.parent.gameObject.SetActive(true);
-            QUARENEXBaseMonoBehaviour<MainCameraController>.Instance.EnableCamera();
+            MainCameraController.Instance.EnableCamera();
             GameController.Instance.GetCannonPlayerState().gameObject.SetActive(true);
         }
 
-        if (QUARENEXBaseMonoBehaviour<StartGameController>.Instance != null)
+        if (StartGameController.Instance != null)
         {
-            QUARENEXBaseMonoBehaviour<StartGameController>.Instance.MenuObjects.SetActive(true);
+            StartGameController.Instance.MenuObjects.SetActive(true);
         }
 
         SceneManager.UnloadSceneAsync("SpinForPrize");

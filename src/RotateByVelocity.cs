@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class RotateByVelocity : MonoBehaviour
 {
-		MoveTowardsObstacle mto;
+		MoveTowardsObstacle moveTowardsObstacle;
 		public Rigidbody MoveObject;
 		Vector3 previous = new Vector3 ();
 		public float speed = 5;
@@ -12,7 +12,7 @@ public class RotateByVelocity : MonoBehaviour
 		{
 				previous = transform.position;
 				if (MoveObject != null) {
-						mto = MoveObject.GetComponent<MoveTowardsObstacle> ();
+						moveTowardsObstacle = MoveObject.GetComponent<MoveTowardsObstacle> ();
 				}
 		}
 
@@ -22,10 +22,10 @@ public class RotateByVelocity : MonoBehaviour
 				Vector3 direction = transform.position.GetDirection (previous).normalized;
 				if (direction.magnitude != 0) {
 						float force = 1;
-						if (mto != null) {
+						if (moveTowardsObstacle != null) {
 								// The spin reverses while MoveTowardsObstacle is pushing the body
 								// backward.
-								force = mto.isReverse ? -1 : 1;
+								force = moveTowardsObstacle.isReverse ? -1 : 1;
 						}
 						// MoveObject must be assigned. A speed of 2 at speed 5 turns 10 degrees
 						// per physics step, unscaled by time.

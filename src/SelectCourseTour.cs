@@ -39,8 +39,7 @@ public class SelectCourseTour : MonoBehaviour
     {
         // Uses the stored tourIndex, not a parameter; index follows child hierarchy order and
         // throws if out of range.
-        CourseItem c = tourPanels[tourIndex].GetComponentsInChildren<CourseItem>()[index];
-        return c;
+        return tourPanels[tourIndex].GetComponentsInChildren<CourseItem>()[index];
     }
 
 

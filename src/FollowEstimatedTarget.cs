@@ -48,7 +48,7 @@ public class FollowEstimatedTarget : QUARENEXBaseMonoBehaviour<FollowEstimatedTa
     public bool stayAtFullPower;
 
     // Private
-    private float? shotValue = new float?();
+    private float? shotValue = null;
 
     void Start()
     {
@@ -107,24 +107,24 @@ public class FollowEstimatedTarget : QUARENEXBaseMonoBehaviour<FollowEstimatedTa
                 // stays at 0.75.
                 var percentage = GameSettings.ShotPower != null ? GameSettings.ShotPower.Value : GameSettings.MeterShotPower != null ? GameSettings.MeterShotPower.Value : 0.75f;
                 r.Update(percentage);
-                var rt = r.spriteRenderer.GetComponent<RotateObject>();
-                if (rt != null)
+                var rotator = r.spriteRenderer.GetComponent<RotateObject>();
+                if (rotator != null)
                 {
                     // Rotation stops once a shot power is locked in and runs while only the meter
                     // value exists.
-                    if (GameSettings.ShotPower != null && rt.Enabled)
+                    if (GameSettings.ShotPower != null && rotator.Enabled)
                     {
-                        rt.Enabled = false;
+                        rotator.Enabled = false;
                     }
-                    else if (GameSettings.MeterShotPower != null && !rt.Enabled)
+                    else if (GameSettings.MeterShotPower != null && !rotator.Enabled)
                     {
-                        rt.Enabled = true;
+                        rotator.Enabled = true;
                     }
                 }
             }
         });
 
-        float _dynamicTime = Speed;
+        float _dynamicSpeed = Speed;
         // With stayAtFullPower and no locked-in power, the marker previews the maximum-power
         // landing.
         var _estimatedShotLocation = stayAtFullPower && GameSettings.ShotPower == null ? GameSettings.EstimatedShotMaxLocation : GameSettings.EstimatedShotLocation;
@@ -172,7 +172,7 @@ public class FollowEstimatedTarget : QUARENEXBaseMonoBehaviour<FollowEstimatedTa
         }
         else if (diff > 4.0f)
         {
-            _dynamicTime *= 1.2f;
+            _dynamicSpeed *= 1.2f;
         }
         else
         {
@@ -181,31 +181,31 @@ public class FollowEstimatedTarget : QUARENEXBaseMonoBehaviour<FollowEstimatedTa
             diff = Vector3.Distance(GameSettings.CurrentCannonLocation, GameSettings.EstimatedShotMaxLocation);
             if (diff < 2.0f)
             {
-                _dynamicTime *= 0.01f;
+                _dynamicSpeed *= 0.01f;
             }
             else if (diff < 4.0f)
             {
-                _dynamicTime *= 0.02f;
+                _dynamicSpeed *= 0.02f;
             }
             else if (diff < 8.0f)
             {
-                _dynamicTime *= 0.05f;
+                _dynamicSpeed *= 0.05f;
             }
             else if (diff < 10.0f)
             {
-                _dynamicTime *= 0.05f;
+                _dynamicSpeed *= 0.05f;
             }
             else if (diff < 15.0f)
             {
-                _dynamicTime *= 0.05f;
+                _dynamicSpeed *= 0.05f;
             }
             else if (diff < 20.0f)
             {
-                _dynamicTime *= 0.25f;
+                _dynamicSpeed *= 0.25f;
             }
             else if (diff < 30.0f)
             {
-                _dynamicTime *= 0.5f;
+                _dynamicSpeed *= 0.5f;
             }
         }
         bool isCannonRotating = false;
@@ -263,17 +263,17 @@ public class FollowEstimatedTarget : QUARENEXBaseMonoBehaviour<FollowEstimatedTa
         // With stayAtFullPower, the marker keeps its heading when the landing direction is more
         // than 75 degrees from up.
         if (!stayAtFullPower || Vector3.Angle(_estimatedShotRotation, Vector3.up) <= 75.0f)
-            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.FromToRotation(Vector3.right, _estimatedShotRotation), _dynamicTime * Time.deltaTime);
+            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.FromToRotation(Vector3.right, _estimatedShotRotation), _dynamicSpeed * Time.deltaTime);
 
         if (stayAtFullPower)
         {
             var pos = ((previousPosition - MainCameraController.Instance.transform.position) * 0.5f) + MainCameraController.Instance.transform.position;
-            // MoveTowards moves at most _dynamicTime*deltaTime units per frame and never
+            // MoveTowards moves at most _dynamicSpeed*deltaTime units per frame and never
             // overshoots.
-            transform.position = Vector3.MoveTowards(transform.position, pos, _dynamicTime * Time.deltaTime);
+            transform.position = Vector3.MoveTowards(transform.position, pos, _dynamicSpeed * Time.deltaTime);
         }
         else
-            transform.position = Vector3.MoveTowards(transform.position, previousPosition, _dynamicTime * Time.deltaTime);
+            transform.position = Vector3.MoveTowards(transform.position, previousPosition, _dynamicSpeed * Time.deltaTime);
 
     }
 }

@@ -34,8 +34,8 @@ public class FoxObstacleController : QUARENEXTouchMonoBehaviour<FoxObstacleContr
         Stun = 17
     }
 
-    MalbersAnimations.Animal animal;
-    MalbersAnimations.AnimalAIControl ai;
+    Animal animal;
+    AnimalAIControl ai;
     public List<Transform> ramdomTargets = new List<Transform>();
     public List<Transform> ramdomDropoffs = new List<Transform>();
     public Transform target;
@@ -433,7 +433,7 @@ public class FoxObstacleController : QUARENEXTouchMonoBehaviour<FoxObstacleContr
     }
 
     //Picks up the bullet
-    public void Attack(GameObject obj)
+    public void Attack(GameObject attacked)
     {
         // A fox carries only one bullet at a time.
         if (hasBullet)
@@ -444,7 +444,7 @@ public class FoxObstacleController : QUARENEXTouchMonoBehaviour<FoxObstacleContr
         // The attack animation plays even when the capture below does not happen.
         actions[animalActions.AttackRandom].Invoke();
 
-        FireController controller = obj.gameObject.GetComponentAssociated<FireController>();
+        FireController controller = attacked.gameObject.GetComponentAssociated<FireController>();
 
 
         if (controller != null && controller.IsCaptured &&
@@ -461,7 +461,7 @@ public class FoxObstacleController : QUARENEXTouchMonoBehaviour<FoxObstacleContr
             controller.StopVelocity();
             controller.IsCaptured = true;
             controller.CapturedFollowPosition = followPosition;
-            // What is carried is the controller's body object, which may differ from obj.
+            // What is carried is the controller's body object, which may differ from the attacked object.
             bullet = controller.getBodyTransform().gameObject;
             bullet.transform.position = carryPosition.position;
             bullet.transform.rotation = carryPosition.rotation;

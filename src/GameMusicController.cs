@@ -115,7 +115,7 @@ public class GameMusicController : QUARENEXBaseMonoBehaviour<GameMusicController
     void Awake()
     {
         // Registers this object in the shared list so Instance can find it.
-        QUARENEXBaseMonoBehaviour<GameMusicController>.Instances.Add(this);
+        Instances.Add(this);
     }
 
     /// <summary>
@@ -269,7 +269,7 @@ public class GameMusicController : QUARENEXBaseMonoBehaviour<GameMusicController
         if (_birdsAudioSource != null)
         {
             _birdsAudioSource.Stop();
-            this.DestroyCompletely<AudioSource>(_birdsAudioSource);
+            this.DestroyCompletely(_birdsAudioSource);
         }
     }
 
@@ -293,7 +293,7 @@ public class GameMusicController : QUARENEXBaseMonoBehaviour<GameMusicController
         if (_shotAudioSource != null)
         {
             _shotAudioSource.Stop();
-            this.DestroyCompletely<AudioSource>(_shotAudioSource);
+            this.DestroyCompletely(_shotAudioSource);
         }
 
         // Load after game start
@@ -311,8 +311,8 @@ public class GameMusicController : QUARENEXBaseMonoBehaviour<GameMusicController
     {
         // Ordering by new GUIDs picks a random source; FirstOrDefault returns null for an empty
         // array.
-        var _source = _audioLicks.OrderBy(x => Guid.NewGuid()).FirstOrDefault();
-        if (_source != null) _source.Play();
+        var lick = _audioLicks.OrderBy(x => Guid.NewGuid()).FirstOrDefault();
+        if (lick != null) lick.Play();
     }
 
     public void PlayWind()

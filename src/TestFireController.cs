@@ -151,7 +151,7 @@ public class TestFireController : MonoBehaviour
         }
 
         if (append == true && !string.IsNullOrEmpty(logText.text))
-            text = string.Join("\n", string.Format("{0}\n{1}", text, logText.text).Split('\n').Take<string>(20).ToArray());
+            text = string.Join("\n", string.Format("{0}\n{1}", text, logText.text).Split('\n').Take(20).ToArray());
 
         logText.text = text;
     }

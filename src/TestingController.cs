@@ -200,6 +200,6 @@ public class FireTestController : QUARENEXBaseMonoBehaviour<FireTestController>
         // then let's show the log
         if (fc != null)
             log.text = string.Format("v: {0}; contact: {1}", fc.getVelocity(), fc.isInContact) + "\n" +
-                string.Join("\n", log.text.Split('\n').Take<string>(10).ToArray());
+                string.Join("\n", log.text.Split('\n').Take(10).ToArray());
     }
 }

@@ -69,9 +69,9 @@ public class TutorialController: QUARENEXBaseMonoBehaviour<TutorialController>
             step.GetHashCode() < TutorialStep.AddSpin.GetHashCode())
         {
             // monitor distance from apex
-            var position = GameController.Instance.GetCurrentShotBullet().GetBulletTransform();
+            var bulletTransform = GameController.Instance.GetCurrentShotBullet().GetBulletTransform();
 
-            var distance = Vector3.Distance(position.position, GameSettings.EstimatedShotHighPoint);
+            var distance = Vector3.Distance(bulletTransform.position, GameSettings.EstimatedShotHighPoint);
         
             if (distance < 25)
             {

@@ -5,9 +5,7 @@ public static class QUARENEXPlayerPrefs
 
     public static string GetString(string key,string defvalue = null)
     {
-        string res=null;
-        res = PlayerPrefs.GetString(key,defvalue);
-        return res;
+        return PlayerPrefs.GetString(key,defvalue);
      }
 
     public static void SetString(string key, string value)

@@ -35,10 +35,10 @@ public class PlaySoundAction : TransformAction
 				yield return 0;
 
 				Transform cameraPosition = null;
-				if (((CameraFollow)CameraFollow.Instance) != null) {
-						cameraPosition = ((CameraFollow)CameraFollow.Instance).transform;
-				} else if (((MainCameraController)MainCameraController.Instance) != null) {
-						cameraPosition = ((MainCameraController)MainCameraController.Instance).transform;
+				if (CameraFollow.Instance != null) {
+						cameraPosition = CameraFollow.Instance.transform;
+				} else if (MainCameraController.Instance != null) {
+						cameraPosition = MainCameraController.Instance.transform;
 				}
 				if (cameraPosition != null) {
 						var dist = Vector3.Distance (cameraPosition.position, transform.position);
@@ -54,11 +54,10 @@ public class PlaySoundAction : TransformAction
 								if(_audio.isPlaying)
 									_audio.Stop();
 						} else {
-								// With the defaults, dist 102.5 gives dis 0.5 and a volume of
+								// With the defaults, dist 102.5 gives closeness 0.5 and a volume of
 								// 0.55.
-								var dis = (maxDistance - dist) / (maxDistance - minDistance);
-								var vo = (maxVolume - minVolume) * dis + minVolume;
-								_audio.volume = vo;
+								var closeness = (maxDistance - dist) / (maxDistance - minDistance);
+								_audio.volume = (maxVolume - minVolume) * closeness + minVolume;
 								// Pitch follows Time.timeScale, so slowed time lowers the sound.
 								_audio.pitch = Time.timeScale;
 								

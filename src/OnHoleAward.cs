@@ -90,21 +90,21 @@ public class OnHoleAward : MonoBehaviour
         hasCollected = true;
 
         // Skips achievements the player already holds or whose cooldown is still running.
-        var hasAchievementToCharge = this.awardAchievements != null ? this.awardAchievements.Where(x => 
+        var achievementsToRun = this.awardAchievements != null ? this.awardAchievements.Where(x => 
         (GameSettings.isCampaignMode && x.inCampaignOnly) ||
                    (!GameSettings.isCampaignMode && !x.inCampaignOnly)).Where(x => !x.HasAchievement()).ToList() : new List<Achievement>();
 
-        if (HoleController.Instance != null && hasAchievementToCharge.Count > 0)
+        if (HoleController.Instance != null && achievementsToRun.Count > 0)
         {
-            HoleController.Instance.AchievementsToRun.AddRange(hasAchievementToCharge);
+            HoleController.Instance.AchievementsToRun.AddRange(achievementsToRun);
 
             if (AwardEffect != null)
             {
-                var relInstance = (GameObject)Instantiate(AwardEffect, contactPoint, Quaternion.Euler(0, 0, 0));
+                var effect = Instantiate(AwardEffect, contactPoint, Quaternion.Euler(0, 0, 0));
                 // The effect is destroyed after 4 seconds and, being parented to the hit object,
                 // moves with it.
-                Destroy(relInstance, 4f);
-                relInstance.transform.parent = hitTransform;
+                Destroy(effect, 4f);
+                effect.transform.parent = hitTransform;
             }
         }
     }

@@ -22,8 +22,8 @@ public class NavMeshAgentController : MonoBehaviour
 			{
                 // The spot is released only if it belongs to neither a BirdObstacle nor a
                 // FoxObstacleController.
-                bool isNull = fireController.CapturedFollowPosition.gameObject.GetComponentAssociated<BirdObstacle>().IsNullOrEmpty() && fireController.CapturedFollowPosition.gameObject.GetComponentAssociated<FoxObstacleController>().IsNullOrEmpty();
-				if (isNull)
+                bool releaseSpot = fireController.CapturedFollowPosition.gameObject.GetComponentAssociated<BirdObstacle>().IsNullOrEmpty() && fireController.CapturedFollowPosition.gameObject.GetComponentAssociated<FoxObstacleController>().IsNullOrEmpty();
+				if (releaseSpot)
 				{
                     var nav = fireController.CapturedFollowPosition.gameObject.GetComponentAssociated<NavMeshAgentController>();
 					if(!nav.IsNullOrEmpty())
@@ -33,10 +33,10 @@ public class NavMeshAgentController : MonoBehaviour
                         Extensions.Log("NavMeshAgentController compare: {0} == {1} = {2}", nInstanceId, aInstanceId, nInstanceId == aInstanceId);
                         // A spot on another agent controller stays captured; only one on this
                         // agent is released.
-                        isNull = nInstanceId == aInstanceId;
+                        releaseSpot = nInstanceId == aInstanceId;
                     }
                 }
-				if (isNull)
+				if (releaseSpot)
 				{
                     fireController.CapturedFollowPosition = null; 
 				}

@@ -28,8 +28,8 @@ public class PathAnimaterPoint : QUARENEXBaseMonoBehaviour<PathAnimaterPoint> {
 			}
 			else if(pointId < 0)
 			{
-				var comp = GameObject.FindGameObjectsWithTag("PathPoint").Select(x => x.GetComponent<PathAnimaterPoint>()).Where(x => !x.IsNullOrEmpty() && x.sourcePath.IsNullOrEmpty()).Count();
-				pointId = comp - 1;
+				var unassignedPointCount = GameObject.FindGameObjectsWithTag("PathPoint").Select(x => x.GetComponent<PathAnimaterPoint>()).Where(x => !x.IsNullOrEmpty() && x.sourcePath.IsNullOrEmpty()).Count();
+				pointId = unassignedPointCount - 1;
 			}
 
 		}

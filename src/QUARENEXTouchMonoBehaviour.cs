@@ -312,16 +312,16 @@ public class QUARENEXTouchMonoBehaviour<T> : QUARENEXBaseMonoBehaviour<T> where 
         var posInCam = new Vector2(worldPoint.x, worldPoint.y);
         Ray ray = Camera.main.ScreenPointToRay(point);
         // Checks both 2D and 3D colliders under the point; the 3D ray reaches 1000 units.
-        RaycastHit2D hd = Physics2D.Raycast(posInCam, Camera.main.transform.forward);
-        if (hd.collider != null && hd.collider.transform != null)
+        RaycastHit2D hit2D = Physics2D.Raycast(posInCam, Camera.main.transform.forward);
+        if (hit2D.collider != null && hit2D.collider.transform != null)
         {
-            collidingObjects.Add(hd.collider.transform.gameObject);
+            collidingObjects.Add(hit2D.collider.transform.gameObject);
         }
 
-        RaycastHit _hitInfo;
-        if (Physics.Raycast(ray, out _hitInfo, 1000))
+        RaycastHit hit;
+        if (Physics.Raycast(ray, out hit, 1000))
         {
-            collidingObjects.Add(_hitInfo.collider.transform.gameObject);
+            collidingObjects.Add(hit.collider.transform.gameObject);
         }
 
         // Removes the duplicate when both raycasts hit the same object.

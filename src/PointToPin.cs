@@ -20,23 +20,23 @@ public class PointToPin : MonoBehaviour {
 		{
 			return item.GetComponent<AssociatedPlayerState> ().playerState;
 		}
-		CannonPlayerState test = item.GetComponent<CannonPlayerState> ();
+		CannonPlayerState playerState = item.GetComponent<CannonPlayerState> ();
 		Transform trans = item.transform.parent;
-		while (trans != null && test == null) 
+		while (trans != null && playerState == null) 
 		{
 			if (trans.GetComponent<AssociatedPlayerState> () != null && trans.GetComponent<AssociatedPlayerState> ().playerState != null) 
 			{
 				return trans.GetComponent<AssociatedPlayerState> ().playerState;
 			} else {
-				test = trans.GetComponent<CannonPlayerState> ();
-				if (test != null) 
+				playerState = trans.GetComponent<CannonPlayerState> ();
+				if (playerState != null) 
 				{
 					break;
 				}
 			}
 			trans = trans.parent;
 		}
-		return test;
+		return playerState;
 	}
 
 	// Update is called once per frame

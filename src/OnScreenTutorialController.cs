@@ -81,11 +81,11 @@ public class OnScreenTutorialController : MonoBehaviour
         instructionSetPower.SetActive(false);
     }
 
-    IEnumerator Pause(int p)
+    IEnumerator Pause(int seconds)
     {
-        // WaitForSeconds counts scaled time, so multiplying by timeScale makes this roughly p real
-        // seconds: at timeScale 0.5, p = 3 waits 1.5 scaled seconds, which is 3 real seconds.
-        yield return new WaitForSeconds(p * Time.timeScale);
+        // WaitForSeconds counts scaled time, so multiplying by timeScale makes this roughly that many real
+        // seconds: at timeScale 0.5, seconds = 3 waits 1.5 scaled seconds, which is 3 real seconds.
+        yield return new WaitForSeconds(seconds * Time.timeScale);
 
         // Saved before unloading, because unloading this scene destroys the object running this
         // coroutine.

@@ -46,32 +46,32 @@ public class OnHoleAward : MonoBehaviour
 
                 // Instantiate clones the template's GameObject; the clone is parented under this
                 // hole.
-                var cnAchievement = Instantiate(x);
-                cnAchievement.transform.parent = this.transform;
-                cnAchievement.achievementID = string.Format("{0}{1}", AchievementId, cnt > 1 ? cnt.ToString() : string.Empty);
+                var clone = Instantiate(x);
+                clone.transform.parent = this.transform;
+                clone.achievementID = string.Format("{0}{1}", AchievementId, cnt > 1 ? cnt.ToString() : string.Empty);
 
-                if (cnAchievement is AchievementBullet)
+                if (clone is AchievementBullet)
                 {
-                    var numUnlocked = ((AchievementBullet)cnAchievement).NumberUnlocked;
+                    var numUnlocked = ((AchievementBullet)clone).NumberUnlocked;
                     // The int upper bound is exclusive, so this picks 0..NumberUnlocked and 0
                     // becomes 1. E.g. NumberUnlocked 3 gives 1 half the time, 2 or 3 a quarter
                     // each.
-                    var max = UnityEngine.Random.Range(0, numUnlocked + 1);
+                    var unlockCount = UnityEngine.Random.Range(0, numUnlocked + 1);
 
-                    if (max > numUnlocked)
+                    if (unlockCount > numUnlocked)
                     {
-                        max = numUnlocked;
+                        unlockCount = numUnlocked;
                     }
-                    else if (max < 1)
+                    else if (unlockCount < 1)
                     {
-                        max = 1;
+                        unlockCount = 1;
                     }
 
-                    ((AchievementBullet)cnAchievement).NumberUnlocked = max;
+                    ((AchievementBullet)clone).NumberUnlocked = unlockCount;
 
                 }
 
-                awardAchievements.Add(cnAchievement);
+                awardAchievements.Add(clone);
             }
 
             cnt++;

@@ -83,8 +83,9 @@ public class OnScreenTutorialController : MonoBehaviour
 
     IEnumerator Pause(int seconds)
     {
-        // WaitForSeconds counts scaled time, so multiplying by timeScale makes this roughly that many real
-        // seconds: at timeScale 0.5, seconds = 3 waits 1.5 scaled seconds, which is 3 real seconds.
+        // WaitForSeconds counts scaled time, so multiplying by timeScale makes this roughly that
+        // many real seconds: at timeScale 0.5, seconds = 3 waits 1.5 scaled seconds, which is 3
+        // real seconds.
         yield return new WaitForSeconds(seconds * Time.timeScale);
 
         // Saved before unloading, because unloading this scene destroys the object running this

@@ -73,26 +73,26 @@ public class UserPreferences
         // through their getters, which would otherwise call load again without end.
         isInitialized = true;
 
-        string coinsText = string.Empty;
-        string achievementsText = string.Empty;
-        string scoringJson = string.Empty;
-        string showAdsText = string.Empty;
-        string skinsText = string.Empty;
-        string helpLevelText = string.Empty;
-        string prizeText = string.Empty;
-        string skinIndexText = string.Empty;
-        string bulletInventoryJson = string.Empty;
-        string achievementsUnlockedJson = string.Empty;
-        string canVibrateText = string.Empty;
-        string backgroundMusicText = string.Empty;
-        string soundEffectsText = string.Empty;
-        string spinText = string.Empty;
+        string item1 = string.Empty;
+        string item2 = string.Empty;
+        string item3 = string.Empty;
+        string item4 = string.Empty;
+        string item5 = string.Empty;
+        string item6 = string.Empty;
+        string item7 = string.Empty;
+        string item8 = string.Empty;
+        string item9 = string.Empty;
+        string item10 = string.Empty;
+        string item11 = string.Empty;
+        string item12 = string.Empty;
+        string item13 = string.Empty;
+        string item14 = string.Empty;
 
         // Each item decrypts in its own try, so a missing or unreadable key leaves only that item
         // empty and the rest still load.
         try
         {
-            coinsText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item1));
+            item1 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item1));
         }
         catch
         {
@@ -100,7 +100,7 @@ public class UserPreferences
 
         try
         {
-            achievementsText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item2));
+            item2 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item2));
         }
         catch
         {
@@ -108,7 +108,7 @@ public class UserPreferences
 
         try
         {
-            scoringJson = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item3));
+            item3 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item3));
         }
         catch
         {
@@ -116,7 +116,7 @@ public class UserPreferences
 
         try
         {
-            showAdsText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item4));
+            item4 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item4));
         }
         catch
         {
@@ -124,7 +124,7 @@ public class UserPreferences
 
         try
         {
-            skinsText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item5));
+            item5 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item5));
         }
         catch
         {
@@ -132,7 +132,7 @@ public class UserPreferences
 
         try
         {
-            helpLevelText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item6)).Trim();
+            item6 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item6)).Trim();
         }
         catch
         {
@@ -140,7 +140,7 @@ public class UserPreferences
 
         try
         {
-            prizeText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item7)).Trim();
+            item7 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item7)).Trim();
         }
         catch
         {
@@ -148,7 +148,7 @@ public class UserPreferences
 
         try
         {
-            skinIndexText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item8)).Trim();
+            item8 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item8)).Trim();
         }
         catch
         {
@@ -156,7 +156,7 @@ public class UserPreferences
 
         try
         {
-            bulletInventoryJson = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item9)).Trim();
+            item9 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item9)).Trim();
         }
         catch
         {
@@ -164,7 +164,7 @@ public class UserPreferences
 
         try
         {
-            achievementsUnlockedJson = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item10)).Trim();
+            item10 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item10)).Trim();
         }
         catch
         {
@@ -172,7 +172,7 @@ public class UserPreferences
 
         try
         {
-            canVibrateText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item11)).Trim();
+            item11 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item11)).Trim();
         }
         catch
         {
@@ -180,7 +180,7 @@ public class UserPreferences
 
         try
         {
-            backgroundMusicText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item12)).Trim();
+            item12 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item12)).Trim();
         }
         catch
         {
@@ -188,7 +188,7 @@ public class UserPreferences
 
         try
         {
-            soundEffectsText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item13)).Trim();
+            item13 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item13)).Trim();
         }
         catch
         {
@@ -196,7 +196,7 @@ public class UserPreferences
 
         try
         {
-            spinText = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item14)).Trim();
+            item14 = EncryptionCipher.Decrypt(QUARENEXPlayerPrefs.GetString(key_item14)).Trim();
         }
         catch
         {
@@ -205,7 +205,7 @@ public class UserPreferences
         // Non-numeric pieces are dropped and only the first number becomes coins. For example,
         // "12, x, 7" gives [12, 7] and 12 coins. When nothing parses, coins keeps its current
         // value.
-        var temp = coinsText.Split(',').Select(x =>
+        var temp = item1.Split(',').Select(x =>
         {
             int retVal = 0;
             if (int.TryParse(x.Trim(), out retVal))
@@ -221,7 +221,7 @@ public class UserPreferences
         }
 
         // load the achievements
-        temp = achievementsText.Split(',').Select(x =>
+        temp = item2.Split(',').Select(x =>
         {
             int retVal = 0;
             if (int.TryParse(x.Trim(), out retVal))
@@ -238,9 +238,9 @@ public class UserPreferences
         }
 
         // load the scoring
-        Scoring = new TourCourseValueCollection(scoringJson);
+        Scoring = new TourCourseValueCollection(item3);
 
-        temp = showAdsText.Split(',').Select(x =>
+        temp = item4.Split(',').Select(x =>
         {
             int retVal = 0;
             if (int.TryParse(x.Trim(), out retVal))
@@ -258,14 +258,14 @@ public class UserPreferences
         // Splitting an empty string yields one empty entry, so with nothing saved the list holds a
         // single empty string. Skin names must not contain commas, because Save joins them with
         // one.
-        skins = skinsText.Split(',').ToList();
+        skins = item5.Split(',').ToList();
 
-        if (!int.TryParse(helpLevelText, out _helpLevel))
+        if (!int.TryParse(item6, out _helpLevel))
             _helpLevel = 0;
 
         // Save stores this as "level,date". A missing or unparsable level becomes 0, and a missing
         // or unparsable date becomes GameSettings.CurrentDateTime.
-        var prizeInfo = prizeText.Split(',').ToList();
+        var prizeInfo = item7.Split(',').ToList();
         if (prizeInfo.Count > 0)
         {
             if (!int.TryParse(prizeInfo[0], out _prizeLevel))
@@ -288,7 +288,7 @@ public class UserPreferences
         }
 
         // Same "level,date" layout and fallbacks as the prize entry.
-        var spinInfo = spinText.Split(',').ToList();
+        var spinInfo = item14.Split(',').ToList();
         if (spinInfo.Count > 0)
         {
             if (!int.TryParse(spinInfo[0], out _spinLevel))
@@ -308,14 +308,14 @@ public class UserPreferences
             _nextSpinOn = GameSettings.CurrentDateTime;
         }
 
-        if (!int.TryParse(skinIndexText, out _skinIndex))
+        if (!int.TryParse(item8, out _skinIndex))
             _skinIndex = 0;
 
         try
         {
             // A null result and a thrown exception both fall back to a new collection, so
             // bulletInventory is never null past this point.
-            bulletInventory = JsonUtility.FromJson<BulletInventoryCollection>(bulletInventoryJson);
+            bulletInventory = JsonUtility.FromJson<BulletInventoryCollection>(item9);
             if (bulletInventory == null)
                 bulletInventory = new BulletInventoryCollection();
         }
@@ -339,7 +339,7 @@ public class UserPreferences
 
         try
         {
-            achievementsUnlocked = JsonUtility.FromJson<Achievements>(achievementsUnlockedJson);
+            achievementsUnlocked = JsonUtility.FromJson<Achievements>(item10);
             if (achievementsUnlocked == null)
                 achievementsUnlocked = new Achievements();
         }
@@ -353,15 +353,15 @@ public class UserPreferences
         // bool.TryParse sets the value to false on failure, so any other default must be
         // reassigned. Vibration defaults to off, while music and sound effects default to on.
         // TryParse accepts the "True"/"False" text that Save writes.
-        if (!bool.TryParse(canVibrateText, out isOn))
+        if (!bool.TryParse(item11, out isOn))
             isOn = false;
         canVibrate = isOn;
         isOn = false;
-        if (!bool.TryParse(backgroundMusicText, out isOn))
+        if (!bool.TryParse(item12, out isOn))
             isOn = true;
         backgroundMusic = isOn;
         isOn = false;
-        if (!bool.TryParse(soundEffectsText, out isOn))
+        if (!bool.TryParse(item13, out isOn))
             isOn = true;
         soundEffects = isOn;
     }
@@ -589,10 +589,10 @@ public class UserPreferences
     public void Save()
     {
         // A one-element list; load takes only its first number as coins.
-        string coinsText = string.Join(",", new string[] { coins.ToString() });
-        QUARENEXPlayerPrefs.SetString(key_item1, EncryptionCipher.Encrypt(coinsText));
-        string achievementsText = string.Join(",", achievements.Select(x => x.ToString()).ToArray());
-        QUARENEXPlayerPrefs.SetString(key_item2, EncryptionCipher.Encrypt(achievementsText));
+        string item1 = string.Join(",", new string[] { coins.ToString() });
+        QUARENEXPlayerPrefs.SetString(key_item1, EncryptionCipher.Encrypt(item1));
+        string item2 = string.Join(",", achievements.Select(x => x.ToString()).ToArray());
+        QUARENEXPlayerPrefs.SetString(key_item2, EncryptionCipher.Encrypt(item2));
         QUARENEXPlayerPrefs.SetString(key_item3, EncryptionCipher.Encrypt(Scoring.ToString()));
         QUARENEXPlayerPrefs.SetString(key_item4, EncryptionCipher.Encrypt(showAds.ToString()));
         QUARENEXPlayerPrefs.SetString(key_item5, EncryptionCipher.Encrypt(string.Join(",", skins.ToArray())));

@@ -29,13 +29,10 @@ public class CameraResumeShot : MonoBehaviour
 			return;
 		}
 		this.elaspedTime = 0f;
-		this.status = CameraResumeShot.ResumeShotStatus.Waiting;
+		this.status = ResumeShotStatus.Waiting;
 		// Running tweens are destroyed so they cannot move the camera again when it is next
 		// activated.
-		Enumerable.ToList<iTween>(base.GetComponents<iTween>()).ForEach(delegate(iTween c)
-		{
-			UnityEngine.Object.Destroy(c);
-		});
+		base.GetComponents<iTween>().ToList().ForEach(c => UnityEngine.Object.Destroy(c));
 		// Deactivating runs OnDisable, which re-enables the main camera.
 		base.gameObject.SetActive(false);
 	}
@@ -45,7 +42,7 @@ public class CameraResumeShot : MonoBehaviour
 	/// </summary>
 	public void SetMainCamera(MainCameraController camera, GameObject bulletItem)
 	{
-		this.status = CameraResumeShot.ResumeShotStatus.Waiting;
+		this.status = ResumeShotStatus.Waiting;
 		this.mainCameraController = camera;
 		this.smoothLookAt = this.mainCameraController.gameObject.GetComponent<SmoothLookAt>();
 		this.bullet = bulletItem;
@@ -56,12 +53,12 @@ public class CameraResumeShot : MonoBehaviour
 	{
 		float speed = 0f;
 		this.elaspedTime += Extensions.deltaTimeScaled();
-		if (this.status == CameraResumeShot.ResumeShotStatus.Waiting)
+		if (this.status == ResumeShotStatus.Waiting)
 		{
 			// The follow phase ends after WaitingSpeed seconds, or as soon as the bullet is gone.
 			if (this.elaspedTime > this.WaitingSpeed || this.bullet == null)
 			{
-				this.status = CameraResumeShot.ResumeShotStatus.Transition1;
+				this.status = ResumeShotStatus.Transition1;
 				this.elaspedTime = 0f;
 			}
 			else
@@ -76,7 +73,7 @@ public class CameraResumeShot : MonoBehaviour
 					// Lifted 20 units higher once the hole is complete.
 					position.y += 20f;
 				}
-				base.transform.position = Extensions.MoveTowards(base.transform.position, position, 5f, 4f, null);
+				base.transform.position = Extensions.MoveTowards(base.transform.position, position, 5f, 4f);
 				Vector3 position2 = this.bullet.transform.position;
 				Vector3 normalized = (position2 - base.transform.position).normalized;
 				Quaternion quaternion = Quaternion.LookRotation(normalized);
@@ -90,7 +87,7 @@ public class CameraResumeShot : MonoBehaviour
 		{
 			this.mainCameraController = this.GameController.getMainCamera();
 		}
-		if (this.status == CameraResumeShot.ResumeShotStatus.Transition1)
+		if (this.status == ResumeShotStatus.Transition1)
 		{
 			speed = this.Transition1Speed;
 			if (!this.skipTransition1)
@@ -108,15 +105,12 @@ public class CameraResumeShot : MonoBehaviour
 			// so they don't fight the direct transform writes in Transition2.
 			if (this.elaspedTime > this.WaitingSpeed)
 			{
-				this.status = CameraResumeShot.ResumeShotStatus.Transition2;
-				Enumerable.ToList<iTween>(base.GetComponents<iTween>()).ForEach(delegate(iTween c)
-				{
-					UnityEngine.Object.Destroy(c);
-				});
+				this.status = ResumeShotStatus.Transition2;
+				base.GetComponents<iTween>().ToList().ForEach(c => UnityEngine.Object.Destroy(c));
 				this.elaspedTime = 0f;
 			}
 		}
-		else if (this.status == CameraResumeShot.ResumeShotStatus.Transition2)
+		else if (this.status == ResumeShotStatus.Transition2)
 		{
 			float num = Vector3.Distance(base.transform.position, this.mainCameraController.transform.position);
 			float num2 = Vector3.Distance(Extensions.normalizeRotationVector(base.transform.rotation.eulerAngles), Extensions.normalizeRotationVector(this.mainCameraController.transform.rotation.eulerAngles));
@@ -124,11 +118,11 @@ public class CameraResumeShot : MonoBehaviour
 			if (num < 0.5f && num2 < 1f)
 			{
 				this.elaspedTime = 0f;
-				this.status = CameraResumeShot.ResumeShotStatus.Waiting;
+				this.status = ResumeShotStatus.Waiting;
 				base.gameObject.SetActive(false);
 				return;
 			}
-			base.transform.position = Extensions.MoveTowards(base.transform.position, this.mainCameraController.transform.position, 20f, 4f, new float?(1f));
+			base.transform.position = Extensions.MoveTowards(base.transform.position, this.mainCameraController.transform.position, 20f, 4f, 1f);
 			// Within 5 units, rotation converges faster (2x and 5x) to settle on the main view.
 			if (num < 5f)
 			{
@@ -147,7 +141,7 @@ public class CameraResumeShot : MonoBehaviour
 				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion3, Extensions.deltaTimeScaled());
 			}
 		}
-		if (Enumerable.Any<Touch>(Input.touches, (Touch x) => x.tapCount > 0))
+		if (Input.touches.Any(x => x.tapCount > 0))
 		{
 			this.touchedMoved();
 		}
@@ -178,7 +172,7 @@ public class CameraResumeShot : MonoBehaviour
 
 	private SmoothLookAt smoothLookAt;
 
-	private CameraResumeShot.ResumeShotStatus status;
+	private ResumeShotStatus status;
 
 	private GameObject bullet;
 

@@ -74,15 +74,15 @@ public class CameraResumeShot : MonoBehaviour
 					position.y += 20f;
 				}
 				base.transform.position = Extensions.MoveTowards(base.transform.position, position, 5f, 4f);
-				Vector3 position2 = this.bullet.transform.position;
-				Vector3 normalized = (position2 - base.transform.position).normalized;
-				Quaternion quaternion = Quaternion.LookRotation(normalized);
-				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion, Extensions.deltaTimeScaled());
+				Vector3 bulletPosition = this.bullet.transform.position;
+				Vector3 direction = (bulletPosition - base.transform.position).normalized;
+				Quaternion lookRotation = Quaternion.LookRotation(direction);
+				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, lookRotation, Extensions.deltaTimeScaled());
 				return;
 			}
 		}
-		Vector3 vector = this.moveToPosition;
-		Vector3 vector2 = this.lookToPosition;
+		Vector3 moveTarget = this.moveToPosition;
+		Vector3 lookTarget = this.lookToPosition;
 		if (this.mainCameraController == null)
 		{
 			this.mainCameraController = this.GameController.getMainCamera();
@@ -92,14 +92,14 @@ public class CameraResumeShot : MonoBehaviour
 			speed = this.Transition1Speed;
 			if (!this.skipTransition1)
 			{
-				iTween.MoveTo(base.gameObject, vector, speed);
-				iTween.LookTo(base.gameObject, vector2, speed);
+				iTween.MoveTo(base.gameObject, moveTarget, speed);
+				iTween.LookTo(base.gameObject, lookTarget, speed);
 			}
 			else
 			{
 				// iTween takes the third argument as the tween time, so the skip path moves five
 				// times slower and leaves rotation alone.
-				iTween.MoveTo(base.gameObject, vector, speed * 5f);
+				iTween.MoveTo(base.gameObject, moveTarget, speed * 5f);
 			}
 			// Transition1 is timed by WaitingSpeed, not Transition1Speed. Its tweens are removed
 			// so they don't fight the direct transform writes in Transition2.
@@ -112,10 +112,10 @@ public class CameraResumeShot : MonoBehaviour
 		}
 		else if (this.status == ResumeShotStatus.Transition2)
 		{
-			float num = Vector3.Distance(base.transform.position, this.mainCameraController.transform.position);
-			float num2 = Vector3.Distance(Extensions.normalizeRotationVector(base.transform.rotation.eulerAngles), Extensions.normalizeRotationVector(this.mainCameraController.transform.rotation.eulerAngles));
+			float distance = Vector3.Distance(base.transform.position, this.mainCameraController.transform.position);
+			float angleDifference = Vector3.Distance(base.transform.rotation.eulerAngles.normalizeRotationVector(), this.mainCameraController.transform.rotation.eulerAngles.normalizeRotationVector());
 			// Done within 0.5 units and about 1 degree of summed Euler difference.
-			if (num < 0.5f && num2 < 1f)
+			if (distance < 0.5f && angleDifference < 1f)
 			{
 				this.elaspedTime = 0f;
 				this.status = ResumeShotStatus.Waiting;
@@ -124,21 +124,21 @@ public class CameraResumeShot : MonoBehaviour
 			}
 			base.transform.position = Extensions.MoveTowards(base.transform.position, this.mainCameraController.transform.position, 20f, 4f, 1f);
 			// Within 5 units, rotation converges faster (2x and 5x) to settle on the main view.
-			if (num < 5f)
+			if (distance < 5f)
 			{
 				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, this.mainCameraController.transform.rotation, Extensions.deltaTimeScaled() * 2f);
-				Vector3 position3 = this.smoothLookAt.Target.transform.position;
-				Vector3 normalized2 = (position3 - base.transform.position).normalized;
-				Quaternion quaternion2 = Quaternion.LookRotation(normalized2);
-				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion2, Extensions.deltaTimeScaled() * 5f);
+				Vector3 targetPosition = this.smoothLookAt.Target.transform.position;
+				Vector3 direction = (targetPosition - base.transform.position).normalized;
+				Quaternion lookRotation = Quaternion.LookRotation(direction);
+				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, lookRotation, Extensions.deltaTimeScaled() * 5f);
 			}
 			else
 			{
 				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, this.mainCameraController.transform.rotation, Extensions.deltaTimeScaled());
-				Vector3 position4 = this.smoothLookAt.Target.transform.position;
-				Vector3 normalized3 = (position4 - base.transform.position).normalized;
-				Quaternion quaternion3 = Quaternion.LookRotation(normalized3);
-				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, quaternion3, Extensions.deltaTimeScaled());
+				Vector3 targetPosition = this.smoothLookAt.Target.transform.position;
+				Vector3 direction = (targetPosition - base.transform.position).normalized;
+				Quaternion lookRotation = Quaternion.LookRotation(direction);
+				base.transform.rotation = Quaternion.Slerp(base.transform.rotation, lookRotation, Extensions.deltaTimeScaled());
 			}
 		}
 		if (Input.touches.Any(x => x.tapCount > 0))

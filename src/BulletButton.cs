@@ -103,19 +103,19 @@ public class BulletButton : MonoBehaviour
     /// </summary>
     private T getChildByNameOfType<T>(Transform parent, string name) where T : class
     {
-        GameObject obj = null;
+        GameObject namedChild = null;
         // Only direct children are searched, and the first name match wins.
         foreach (Transform child in parent)
         {
             if (child.name == name)
             {
-                obj = child.gameObject;
+                namedChild = child.gameObject;
                 break;
             }
         }
 
         // Asking for GameObject returns the child itself; any other type is fetched as a component
         // of it.
-        return typeof(T) == typeof(GameObject) ? obj as T : obj.GetComponent<T>();
+        return typeof(T) == typeof(GameObject) ? namedChild as T : namedChild.GetComponent<T>();
     }
 }

@@ -383,8 +383,8 @@ public class CannonCollisonController : MonoBehaviour
 
         var contactPoint = collision.contacts.FirstOrDefault();
         // Euler angles built from the contact normal's angles to the world axes.
-        var ra = new Vector3(Vector3.Angle(contactPoint.normal, Vector3.right) * -1 + 90, Vector3.Angle(contactPoint.normal, Vector3.forward) + 90, Vector3.Angle(contactPoint.normal, Vector3.up));
-        GameObject splat = Instantiate(collisionParticleSystem, contactPoint.thisCollider.ClosestPointOnBounds(contactPoint.point), Quaternion.Euler(ra));
+        var splatAngles = new Vector3(Vector3.Angle(contactPoint.normal, Vector3.right) * -1 + 90, Vector3.Angle(contactPoint.normal, Vector3.forward) + 90, Vector3.Angle(contactPoint.normal, Vector3.up));
+        GameObject splat = Instantiate(collisionParticleSystem, contactPoint.thisCollider.ClosestPointOnBounds(contactPoint.point), Quaternion.Euler(splatAngles));
 
         // Parented to the struck object so the splash moves with it.
         splat.transform.parent = contactPoint.otherCollider.gameObject.transform;

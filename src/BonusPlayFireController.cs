@@ -29,9 +29,7 @@ public class BonusPlayFireController : MonoBehaviour
 
         try
         {
-            GameObject prefab = this.bulletPrefab;
-
-            GameObject projectile = Instantiate(prefab, this.firePosition.transform.position, this.firePosition.transform.rotation);
+            GameObject projectile = Instantiate(this.bulletPrefab, this.firePosition.transform.position, this.firePosition.transform.rotation);
             GameObject cannonFire = Instantiate(CannonBurstPrefab, this.firePosition.transform.position, this.firePosition.transform.rotation);
 
             var rigidBody = findRigidBody(projectile.transform);

@@ -99,9 +99,9 @@ public class CannonCollisonController : MonoBehaviour
     {
         if (originalLocation != null)
         {
-            var tmpLocation = originalLocation.Value;
-            tmpLocation.y += 4;
-            _rigidBody.transform.position = tmpLocation;
+            var liftedLocation = originalLocation.Value;
+            liftedLocation.y += 4;
+            _rigidBody.transform.position = liftedLocation;
         }
     }
 

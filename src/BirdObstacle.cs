@@ -338,11 +338,11 @@ public class BirdObstacle : QUARENEXTouchMonoBehaviour<BirdObstacle>
                     // it does not grab back at once.
                     if (fc.IsCaptured && fc.CapturedFollowPosition != null)
                     {
-                        BirdObstacle bo = fc.CapturedFollowPosition.gameObject.GetComponentAssociated<BirdObstacle>();
+                        BirdObstacle holdingBird = fc.CapturedFollowPosition.gameObject.GetComponentAssociated<BirdObstacle>();
 
-                        if (bo != null)
+                        if (holdingBird != null)
                         {
-                            bo.StartReleaseTimer();
+                            holdingBird.StartReleaseTimer();
                         }
                     }
 

@@ -20,13 +20,13 @@ public class BonusPlayTarget : QUARENEXBaseMonoBehaviour<BonusPlayTarget>
     {
         // The object moved and destroyed is the parent, so this script sits on a child of the
         // target root.
-        var _parent = this.gameObject.GetParent();
-        _parent.transform.position = Vector3.MoveTowards(_parent.transform.position, endlocation, speed * Time.deltaTime);
+        var targetRoot = this.gameObject.GetParent();
+        targetRoot.transform.position = Vector3.MoveTowards(targetRoot.transform.position, endlocation, speed * Time.deltaTime);
 
         // Reaching the lane end counts one strike.
-        if (Vector3.Distance(_parent.transform.position, endlocation) < 0.3f)
+        if (Vector3.Distance(targetRoot.transform.position, endlocation) < 0.3f)
         {
-            Destroy(_parent);
+            Destroy(targetRoot);
             QUARENEXBaseMonoBehaviour<TargetSpawnController>.Instance.Strike += 1;
         }
     }

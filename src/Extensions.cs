@@ -312,11 +312,9 @@ public static class Extensions
 
     public static Vector3 GetDirection(this Vector3 from, Vector3 to)
     {
-        var objectHit = to;
-        Vector3 v3_difference = objectHit - from;
-        float float_distance = v3_difference.magnitude;
-        Vector3 v3_direction = float_distance > 0f ? v3_difference / float_distance : Vector3.zero;
-        return v3_direction;
+        Vector3 difference = to - from;
+        float distance = difference.magnitude;
+        return distance > 0f ? difference / distance : Vector3.zero;
     }
 
     public static float deltaTimeScaled()

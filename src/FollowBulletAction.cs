@@ -14,25 +14,25 @@ public class FollowBulletAction : TriggerTransformAction
         {
             return;
         }
-        var fire = controlObject.GetComponent<NavMeshAgentController>();
-        if (fire == null)
+        var agent = controlObject.GetComponent<NavMeshAgentController>();
+        if (agent == null)
         {
             return;
         }
 
         // Follows the collider that entered the trigger, not the trigger's source.
-        fire.target = _other.transform;
+        agent.target = _other.transform;
     }
 
     protected override void OnStop(Collider other, GameObject source)
     {
-        var fire = controlObject.GetComponent<NavMeshAgentController>();
-        if (fire == null)
+        var agent = controlObject.GetComponent<NavMeshAgentController>();
+        if (agent == null)
         {
             return;
         }
 
         // The target is cleared even if the agent was chasing something else.
-        fire.target = null;
+        agent.target = null;
     }
 }

@@ -27,16 +27,16 @@ public class CatapultStoneAction2 : TransformAction
             bullet.transform.parent = null;
             bullet.transform.rotation = this.stonePosition.rotation;
             rB.isKinematic = false;
-            float pm2 = UnityEngine.Random.Range(this.powerMin, this.powerMax);
-            rB.velocity = this.stonePosition.forward * pm2;
+            float power = UnityEngine.Random.Range(this.powerMin, this.powerMax);
+            rB.velocity = this.stonePosition.forward * power;
             // Upward part is a share of the same power, e.g. power 40 at .5 gives 20 up plus 40
             // forward.
-            rB.velocity += Vector3.up * (pm2 * powerUpPercentage);
+            rB.velocity += Vector3.up * (power * powerUpPercentage);
 
-            rB.AddTorque(this.stonePosition.right * (pm2 * powerUpPercentage), ForceMode.VelocityChange);
+            rB.AddTorque(this.stonePosition.right * (power * powerUpPercentage), ForceMode.VelocityChange);
             if (activateParticleSystem != null)
             {
-                GameObject particleFollow = Instantiate(activateParticleSystem) as GameObject;
+                GameObject particleFollow = Instantiate(activateParticleSystem);
                 particleFollow.transform.position = rB.transform.position;
                 // Parented so the particles trail the flying stone.
                 particleFollow.transform.parent = rB.transform;

@@ -22,7 +22,7 @@ public class CatapultStoneAction1 : TransformAction
         if (Enabled && this.bulletPrefab != null)
         {
             //one more bullet pls
-            bullet = Instantiate(this.bulletPrefab) as GameObject;
+            bullet = Instantiate(this.bulletPrefab);
             bullet.transform.position = this.transform.position;
             bullet.transform.parent = this.transform.parent;
             // Stone is removed after 15 seconds whether or not it was launched.

@@ -26,7 +26,7 @@ public class CollectItem : MonoBehaviour
             GameSettings.preferences.Save();
         }
 
-        GameObject particleFollow = Instantiate(collectParticleSystem, transform.position, transform.rotation) as GameObject;
+        GameObject particleFollow = Instantiate(collectParticleSystem, transform.position, transform.rotation);
         // Destroys the parent, so the pickup must sit under a parent object.
         Destroy(gameObject.transform.parent.gameObject);
         Destroy(particleFollow, 5);

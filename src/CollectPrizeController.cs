@@ -115,9 +115,9 @@ public class CollectPrizeController : MonoBehaviour
             RotateObject rotateObject = present.GetComponent<RotateObject>();
             if (rotateObject == null)
             {
-                RotateObject t = present.AddComponent<RotateObject>();
-                t.rotateOn = RotateAxis.y;
-                t.Speed = 10; 
+                RotateObject spinner = present.AddComponent<RotateObject>();
+                spinner.rotateOn = RotateAxis.y;
+                spinner.Speed = 10; 
             }
         }
     }
@@ -153,9 +153,9 @@ public class CollectPrizeController : MonoBehaviour
         previewCannon.UpdateCannonMaterial();
         previewCannon.gameObject.SetActive(true);
         // The burst goes on the PrizeScene layer and is destroyed after 3 seconds.
-        GameObject obj = (GameObject)GameObject.Instantiate(burst, present.transform.position, Quaternion.Euler(0, 0, 0));
-        obj.layer = LayerMask.NameToLayer("PrizeScene");
-        Destroy(obj, 3.0f);
+        GameObject burstEffect = GameObject.Instantiate(burst, present.transform.position, Quaternion.Euler(0, 0, 0));
+        burstEffect.layer = LayerMask.NameToLayer("PrizeScene");
+        Destroy(burstEffect, 3.0f);
         present.SetActive(false);
         previewCannon.isSelected = true;
 
@@ -273,11 +273,11 @@ public class CollectPrizeController : MonoBehaviour
             // The unwrapped cannon starts spinning after one second. The null check adds the
             // spinner only once.
             if (previewElaspedTime > 1.0f) {
-                var s = previewCannon.Cannon.GetComponent<RotateObject>();
-                if (s == null) {
-                    var t = previewCannon.Cannon.AddComponent<RotateObject>();
-                    t.rotateOn = RotateAxis.y;
-                    t.Speed = 10; 
+                var rotateObject = previewCannon.Cannon.GetComponent<RotateObject>();
+                if (rotateObject == null) {
+                    var spinner = previewCannon.Cannon.AddComponent<RotateObject>();
+                    spinner.rotateOn = RotateAxis.y;
+                    spinner.Speed = 10; 
                 }
             }
         }

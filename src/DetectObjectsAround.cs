@@ -159,7 +159,7 @@ public static class DetectObjectsAround
 
     public static Vector3 MoveTowards(Vector3 current, Vector3 destination, float speed, float distanceAtSpeed, float? maxSpeedPercentage = null)
     {
-        float fps = speed * Extensions.deltaTimeScaled();
+        float step = speed * Extensions.deltaTimeScaled();
 
         float distance = Vector3.Distance(current, destination);
         float x = distance / distanceAtSpeed;
@@ -171,13 +171,13 @@ public static class DetectObjectsAround
             }
         }
 
-        fps *= (x);
-        return Vector3.MoveTowards(current, destination, fps);
+        step *= (x);
+        return Vector3.MoveTowards(current, destination, step);
     }
 
     public static float SpeedByDistance(this Transform transform, Vector3 followPosition, float speed, float distanceAtSpeed, float? maxSpeedPercentage)
     {
-        float fps = speed;
+        float scaledSpeed = speed;
 
         float distance = Vector3.Distance(transform.position, followPosition);
         float x = distance / distanceAtSpeed;
@@ -189,8 +189,8 @@ public static class DetectObjectsAround
             }
         }
 
-        fps *= (x);
-        return fps;
+        scaledSpeed *= (x);
+        return scaledSpeed;
     }
 
     public static void MoveTowards(this Transform transform, Vector3 followPosition, float distance, float speed, params string[] ignoreTags)

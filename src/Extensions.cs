@@ -283,7 +283,7 @@ public static class Extensions
 
     public static Vector3 MoveTowards(Vector3 current, Vector3 destination, float speed, float distanceAtSpeed, float? maxSpeedPercentage = null)
     {
-        float fps = speed * deltaTimeScaled();
+        float step = speed * deltaTimeScaled();
 
         float distance = Vector3.Distance(current, destination);
         float x = distance / distanceAtSpeed;
@@ -295,8 +295,8 @@ public static class Extensions
             }
         }
 
-        fps *= (x);
-        return Vector3.MoveTowards(current, destination, fps);
+        step *= (x);
+        return Vector3.MoveTowards(current, destination, step);
     }
 
     public static void Vibrate()

@@ -3,21 +3,21 @@ using UnityEngine;
 public class CenterOfMassControl : MonoBehaviour
 {
 	public Vector3 point;
-	Vector3 _original_point;
+	Vector3 _appliedPoint;
 	Rigidbody _rigidBody;
 
 	// Use this for initialization
 	void Start() {
-		_original_point = point;
+		_appliedPoint = point;
 		_rigidBody = GetComponent<Rigidbody>();
 		// Runtime edits to point reach the body on the next physics step.
 		_rigidBody.centerOfMass = point;
 	}
 
 	void FixedUpdate() {
-		if (point != _original_point)
+		if (point != _appliedPoint)
 		{
-			_original_point = point;
+			_appliedPoint = point;
 			_rigidBody.centerOfMass = point;
 		}
 	}

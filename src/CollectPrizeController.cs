@@ -28,7 +28,7 @@ public class CollectPrizeController : MonoBehaviour
     /// <summary>
     /// Unwrap state: 0 idle, 1 tap seen, 2 awaiting the time check, 3 ready to unwrap, 4 done.
     /// </summary>
-    int isUnwrapping = 0;
+    int unwrapStep = 0;
     List<CannonSkinData> barrelMaterials;
     int selectIndex;
     float previewElaspedTime = 0;
@@ -201,14 +201,14 @@ public class CollectPrizeController : MonoBehaviour
     void Update()
     {
         // Space or any touch with a tap starts unwrapping, but only while idle and not yet done.
-        if (!isUnwrappingCompleted() && isUnwrapping == 0) {
+        if (!isUnwrappingCompleted() && unwrapStep == 0) {
             if (Input.GetKeyUp(KeyCode.Space)) {
-                isUnwrapping = 1;
+                unwrapStep = 1;
                 return;
             } else if (Input.touches.Length > 0) {
                 var tapCount = ((from touch in Input.touches.ToList() select touch.tapCount).Max());
                 if (tapCount > 0) {
-                    isUnwrapping = 1;
+                    unwrapStep = 1;
                 }
             }
         }
@@ -216,23 +216,23 @@ public class CollectPrizeController : MonoBehaviour
         // Without a time checker the flow drops back to idle every frame, so the present never
         // opens.
         if (PingServerTimeCheck.Instance == null) {
-            isUnwrapping = 0;
+            unwrapStep = 0;
         }
 
-        if (isUnwrapping == 1) {
+        if (unwrapStep == 1) {
             
             // Forces a fresh server time check before the skin is granted.
             PingServerTimeCheck.Instance.forceNextCheck();
-            isUnwrapping = 2;
+            unwrapStep = 2;
         }
-        else if (isUnwrapping == 2) {
+        else if (unwrapStep == 2) {
             var completeRequest = PingServerTimeCheck.Instance != null ? PingServerTimeCheck.Instance.remoteRequestCompleted() : false;
             if (completeRequest) {
-                isUnwrapping = 3;
+                unwrapStep = 3;
             }
-        } else if (isUnwrapping == 3) {
+        } else if (unwrapStep == 3) {
             // Set to 4 before the call so UnwrapPresent runs only once.
-            isUnwrapping = 4;
+            unwrapStep = 4;
             UnwrapPresent();
         }
 

@@ -224,8 +224,7 @@ public static class DetectObjectsAround
     public static Vector3 AdjustByObstacleDetection(this Transform transform, Vector3 followPosition, float distance, HitInfo.DirectionState[] directions, params string[] ignoreTags)
     {
         Vector3 directionAdjustment;
-        Vector3 adjustment = AdjustByObstacleDetection(transform, followPosition, distance, out directionAdjustment, directions, ignoreTags);
-        return adjustment;
+        return AdjustByObstacleDetection(transform, followPosition, distance, out directionAdjustment, directions, ignoreTags);
     }
 
     public static Vector3 AdjustByObstacleDetection(this Transform transform, Vector3 followPosition, float distance,out Vector3 directionAdjustment, HitInfo.DirectionState[] directions, params string[] ignoreTags)

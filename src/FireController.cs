@@ -20,7 +20,7 @@ public class FireController : QUARENEXBaseMonoBehaviour<FireController>
     }
 
     /// <summary>
-    /// Unity's default gravity, which the stand-in's rigidbodies fall by too.
+    /// Unity's default gravity, which rigidbodies fall by.
     /// </summary>
     internal static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
 

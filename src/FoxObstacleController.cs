@@ -461,7 +461,8 @@ public class FoxObstacleController : QUARENEXTouchMonoBehaviour<FoxObstacleContr
             controller.StopVelocity();
             controller.IsCaptured = true;
             controller.CapturedFollowPosition = followPosition;
-            // What is carried is the controller's body object, which may differ from the attacked object.
+            // What is carried is the controller's body object, which may differ from the attacked
+            // object.
             bullet = controller.getBodyTransform().gameObject;
             bullet.transform.position = carryPosition.position;
             bullet.transform.rotation = carryPosition.rotation;

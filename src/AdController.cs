@@ -28,14 +28,14 @@ public static class AdController
 
         bool isAllowed = false;
         // A RewardAdController request is refused while a RewardAdEarnBullet instance exists.
-        if (typeof(T) == typeof(RewardAdController) && !QUARENEXBaseMonoBehaviour<RewardAdController>.Instance.IsNullOrEmpty())
+        if (typeof(T) == typeof(RewardAdController) && !RewardAdController.Instance.IsNullOrEmpty())
         {
 
-            if (QUARENEXBaseMonoBehaviour<RewardAdEarnBullet>.Instance.IsNullOrEmpty())
+            if (RewardAdEarnBullet.Instance.IsNullOrEmpty())
             {
                 // Needs the controller idle and more than 5 seconds since its last allowed
                 // request; each allowed request restarts that window.
-                isAllowed = !QUARENEXBaseMonoBehaviour<RewardAdController>.Instance.IsRunning &&
+                isAllowed = !RewardAdController.Instance.IsRunning &&
                     (_lastValidRequests[typeof(RewardAdController)] == DateTime.MinValue || DateTime.Now.Subtract(_lastValidRequests[typeof(RewardAdController)]).TotalSeconds > 5);
 
                 if (isAllowed)
@@ -44,11 +44,11 @@ public static class AdController
                 }
             }
         }
-        else if (typeof(T) == typeof(RewardAdEarnBullet) && !QUARENEXBaseMonoBehaviour<RewardAdEarnBullet>.Instance.IsNullOrEmpty())
+        else if (typeof(T) == typeof(RewardAdEarnBullet) && !RewardAdEarnBullet.Instance.IsNullOrEmpty())
         {
             // An earn-bullet request also waits while the other controller is running.
-            isAllowed = !QUARENEXBaseMonoBehaviour<RewardAdEarnBullet>.Instance.IsRunning &&
-                !QUARENEXBaseMonoBehaviour<RewardAdController>.Instance.IsRunning &&
+            isAllowed = !RewardAdEarnBullet.Instance.IsRunning &&
+                !RewardAdController.Instance.IsRunning &&
                     (_lastValidRequests[typeof(RewardAdEarnBullet)] == DateTime.MinValue || DateTime.Now.Subtract(_lastValidRequests[typeof(RewardAdEarnBullet)]).TotalSeconds > 5);
 
             if (isAllowed)
@@ -67,13 +67,13 @@ public static class AdController
         bool isRunning = false;
 
         // When both instances exist, only the earn-bullet controller's state is reported.
-        if (!QUARENEXBaseMonoBehaviour<RewardAdEarnBullet>.Instance.IsNullOrEmpty())
+        if (!RewardAdEarnBullet.Instance.IsNullOrEmpty())
         {
-            isRunning = QUARENEXBaseMonoBehaviour<RewardAdEarnBullet>.Instance.IsRunning;
+            isRunning = RewardAdEarnBullet.Instance.IsRunning;
         }
-        else if (!QUARENEXBaseMonoBehaviour<RewardAdController>.Instance.IsNullOrEmpty())
+        else if (!RewardAdController.Instance.IsNullOrEmpty())
         {
-            isRunning = QUARENEXBaseMonoBehaviour<RewardAdController>.Instance.IsRunning;
+            isRunning = RewardAdController.Instance.IsRunning;
         }
 
         return isRunning;

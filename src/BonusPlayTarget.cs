@@ -27,7 +27,7 @@ public class BonusPlayTarget : QUARENEXBaseMonoBehaviour<BonusPlayTarget>
         if (Vector3.Distance(targetRoot.transform.position, endlocation) < 0.3f)
         {
             Destroy(targetRoot);
-            QUARENEXBaseMonoBehaviour<TargetSpawnController>.Instance.Strike += 1;
+            TargetSpawnController.Instance.Strike += 1;
         }
     }
 
@@ -44,6 +44,6 @@ public class BonusPlayTarget : QUARENEXBaseMonoBehaviour<BonusPlayTarget>
         Destroy(this.gameObject.GetParent());
         Destroy(destroyFX, 2);
 
-        QUARENEXBaseMonoBehaviour<TargetSpawnController>.Instance.CollectItem(this.Id);
+        TargetSpawnController.Instance.CollectItem(this.Id);
     }
 }

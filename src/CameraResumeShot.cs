@@ -63,7 +63,7 @@ public class CameraResumeShot : MonoBehaviour
 			}
 			else
 			{
-				QUARENEXBaseMonoBehaviour<GameMusicController>.Instance.FadeIn();
+				GameMusicController.Instance.FadeIn();
 				Vector3 position = this.bullet.transform.position;
 				// The target sits 3 units back and 2 up along this camera's own axes.
 				position -= base.transform.forward * 3f;
@@ -149,11 +149,11 @@ public class CameraResumeShot : MonoBehaviour
 
 	private void OnDisable()
 	{
-		if (QUARENEXBaseMonoBehaviour<MainCameraController>.Instance == null)
+		if (MainCameraController.Instance == null)
 		{
 			return;
 		}
-		QUARENEXBaseMonoBehaviour<MainCameraController>.Instance.EnableCamera();
+		MainCameraController.Instance.EnableCamera();
 	}
 
 	private void OnEnable()

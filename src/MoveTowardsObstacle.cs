@@ -38,9 +38,9 @@ public class MoveTowardsObstacle : MonoBehaviour
         }
         else if(moveTowards == null || moveTowards.ToString() == "null")
         {
-            if (_rigidBody != null && QUARENEXBaseMonoBehaviour<CannonFireController>.Instance != null)
+            if (_rigidBody != null && CannonFireController.Instance != null)
             {
-                float distance = Vector3.Distance(QUARENEXBaseMonoBehaviour<CannonFireController>.Instance.transform.position, _rigidBody.transform.position);
+                float distance = Vector3.Distance(CannonFireController.Instance.transform.position, _rigidBody.transform.position);
                 // Within 50 units of the cannon, the body is pushed backward along its local
                 // forward axis and marked as reversing.
                 if(distance < 50)

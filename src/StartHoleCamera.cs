@@ -15,11 +15,11 @@ public class StartHoleCamera : MonoBehaviour
 		// After 2.5 s the continue prompt is shown on every tick.
 		if (this.elaspedTime > 2.5f)
 		{
-			QUARENEXBaseMonoBehaviour<UIInputController>.Instance.showTouchToContinueText();
+			UIInputController.Instance.showTouchToContinueText();
 		}
-		if (QUARENEXBaseMonoBehaviour<MainCameraController>.Instance != null && QUARENEXBaseMonoBehaviour<MainCameraController>.Instance.isCameraEnabled())
+		if (MainCameraController.Instance != null && MainCameraController.Instance.isCameraEnabled())
 		{
-			QUARENEXBaseMonoBehaviour<MainCameraController>.Instance.DisableCamera(false);
+			MainCameraController.Instance.DisableCamera(false);
 		}
 	}
 
@@ -28,13 +28,13 @@ public class StartHoleCamera : MonoBehaviour
 	/// </summary>
 	private void OnDisable()
 	{
-		if (QUARENEXBaseMonoBehaviour<UIInputController>.Instance != null)
+		if (UIInputController.Instance != null)
 		{
-			QUARENEXBaseMonoBehaviour<UIInputController>.Instance.hideTouchToContinueText();
+			UIInputController.Instance.hideTouchToContinueText();
 		}
-		if (QUARENEXBaseMonoBehaviour<MainCameraController>.Instance != null)
+		if (MainCameraController.Instance != null)
 		{
-			QUARENEXBaseMonoBehaviour<MainCameraController>.Instance.EnableCamera();
+			MainCameraController.Instance.EnableCamera();
 		}
 	}
 

@@ -73,13 +73,13 @@ public class FireTestController : QUARENEXBaseMonoBehaviour<FireTestController>
 
         // if firecontroller is null but instance is not
         // then assign new instance to firecontroller
-        if (fc == null && QUARENEXBaseMonoBehaviour<FireController>.Instance != null)
+        if (fc == null && FireController.Instance != null)
         {
             // A newly appearing FireController instance counts as a new shot, so numbering starts
             // at 1.
             shotIndex++;
             // assign fireController reference
-            fc = QUARENEXBaseMonoBehaviour<FireController>.Instance;
+            fc = FireController.Instance;
 
             // waitTime is in seconds and is passed on in milliseconds: 1.0 becomes 1000.
             if (cancelSpin == false)
@@ -94,7 +94,7 @@ public class FireTestController : QUARENEXBaseMonoBehaviour<FireTestController>
         }
         // if firecontroller is not null but instance is
         // then assign null to firecontroller
-        else if (fc != null && QUARENEXBaseMonoBehaviour<FireController>.Instance == null)
+        else if (fc != null && FireController.Instance == null)
         {
             // set reference to null
             fc = null;
@@ -186,14 +186,14 @@ public class FireTestController : QUARENEXBaseMonoBehaviour<FireTestController>
             shootPosition = HoleController.Instance.tee;
         }
 
-        // if shootposition is not null and QUARENEXBaseMonoBehaviour<CannonFireController>.Instance is not null
+        // if shootposition is not null and CannonFireController.Instance is not null
         // then me maintain the cannon's position to match the shootposition
-        if (shootPosition != null && QUARENEXBaseMonoBehaviour<CannonFireController>.Instance != null)
+        if (shootPosition != null && CannonFireController.Instance != null)
         {
             // The cannon is pinned to shootPosition every frame, so any other movement of it is
             // overwritten.
-            QUARENEXBaseMonoBehaviour<CannonFireController>.Instance.transform.position = shootPosition.position;
-            QUARENEXBaseMonoBehaviour<CannonFireController>.Instance.transform.rotation = shootPosition.rotation;
+            CannonFireController.Instance.transform.position = shootPosition.position;
+            CannonFireController.Instance.transform.rotation = shootPosition.rotation;
         }
 
         // if firecontroller is not null then

@@ -31,36 +31,36 @@ public class WheelRotator : MonoBehaviour
                 direction = direction * -1;
             }
 
-            float deltaY = 0;
+            float delta = 0;
 
             if (curRotation.y > prevRotation.y)
             {
-                deltaY = (curRotation.y - prevRotation.y);
+                delta = (curRotation.y - prevRotation.y);
             }
             else
             {
-                deltaY = (prevRotation.y - curRotation.y);
+                delta = (prevRotation.y - curRotation.y);
             }
 
 
-            var rotationYFinal = ((deltaY + (this.speed * Time.deltaTime)) * direction);
+            var rotationYFinal = ((delta + (this.speed * Time.deltaTime)) * direction);
 
 
             direction = curRotation.x > prevRotation.x ? -1 : 1;
 
-            deltaY = 0;
+            delta = 0;
 
             if (curRotation.x > prevRotation.x)
             {
-                deltaY = (curRotation.x - prevRotation.x);
+                delta = (curRotation.x - prevRotation.x);
             }
             else
             {
-                deltaY = (prevRotation.x - curRotation.x);
+                delta = (prevRotation.x - curRotation.x);
             }
 
 
-            var rotationXFinal = ((deltaY + (this.speed * Time.deltaTime)) * direction);
+            var rotationXFinal = ((delta + (this.speed * Time.deltaTime)) * direction);
 
 
             transform.Rotate(new Vector3(rotationYFinal + rotationXFinal, 0));
